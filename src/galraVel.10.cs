@@ -952,7 +952,7 @@ namespace galraVel
                }
                // OMA over serial first optionally auto-inits to learn the device ID and formats,
                // then requests the job by device ID and job number.
-               case ComCfg.DeviceTypes.OMASerial:
+               case ComCfg.DeviceTypes.OMA:
                {
                   // An empty OMADeviceID forces the INI exchange before any job request.
                   bool noDeviceID = (j.OMA.OMADeviceID.Length == 0);

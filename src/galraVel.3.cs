@@ -9,7 +9,6 @@ namespace galraVel
 {
 	public partial class galraVel
 	{
-		Hashtable DrillFormats;
 
 		/// <summary>
 		/// Builds the reply for one job. Every byte starts as the filler below, so any field not

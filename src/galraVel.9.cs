@@ -426,7 +426,7 @@ namespace galraVel
             {
                 serialPort.Parity = Parity.Space;
             }
-            if (j.StopBit == ComCfg.StopBits.None)
+            if (j.StopBit == ComCfg.StopBits.Zero)
             {
                 serialPort.StopBits = StopBits.None;
             }
@@ -555,7 +555,7 @@ namespace galraVel
             {
                 serialPort.Parity = Parity.Space;
             }
-            if (j.Com.StopBit == ComCfg.StopBits.None)
+            if (j.Com.StopBit == ComCfg.StopBits.Zero)
             {
                 serialPort.StopBits = StopBits.None;
             }
