@@ -57,7 +57,6 @@ namespace galraVel {
 			if (smallest > 4)
 				smallest -= 3; //a bit smaller for safety
 
-			Region r = new Region(pp);
 			Point p = new Point();
 
 			int i;
@@ -76,7 +75,7 @@ namespace galraVel {
 						oldy = y;
 						p.X = x;
 						p.Y = y;
-						isinregion = r.IsVisible(p);
+						isinregion = pp.IsVisible(p);
 						if (isinregion == false) {// if not visible
 							// Steps back until the pixel differs from the first outside one, so
 							// the stored radius lands just inside the edge.
@@ -92,7 +91,6 @@ namespace galraVel {
 					curlen += offby;
 				}
 			}
-			r.Dispose();
 
 			return shape;
 		}
@@ -279,7 +277,7 @@ namespace galraVel {
 							if (xx > 0) {
 								xx += offdown;
 							}
-							else if (yy != 0) {
+							else if (xx != 0) {
 								xx -= offdown;
 							}
 							break;
@@ -294,7 +292,9 @@ namespace galraVel {
 					p[i].X = (float)(xx * (decimal)sizeconversion);
 					p[i].Y = (float)(yy * (decimal)sizeconversion);
 
-					decimal curval = (decimal)Math.Sqrt(Math.Pow(p[i].X, 2) + Math.Pow(p[i].Y, 2));
+					// Modes 1 and 2 open a straight edge between points pushed apart, nearer than
+					// either point; the unmorphed radius stays inside it.
+					decimal curval = (decimal)Math.Min(Math.Sqrt(Math.Pow(p[i].X, 2) + Math.Pow(p[i].Y, 2)), mypt[i] * sizeconversion);
 
 					// A zero distance resets the minimum, so a point at the origin is never used
 					// as the seed radius.
@@ -598,7 +598,7 @@ namespace galraVel {
 			int newi;
 
 			//upper right corners to upper left corners flip (top flip)
-			for (newi = len - 1, i = 0; i < len / 4; i++, newi--) {
+			for (newi = len - 1, i = 1; i < len / 4; i++, newi--) {
 				res[newi] = pt[i];
 			}
 			for (i = len / 4, newi = len * 3 / 4; i < len / 2; i++, newi--) {
