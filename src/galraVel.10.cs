@@ -627,13 +627,13 @@ namespace galraVel
                               // Set Generator Cribbing
                               if (j.Com.DeviceType == ComCfg.DeviceTypes.LensMaker170)
                               {
-                                 // On the 170, cribbing_diam doubles as a mode code, matched as
-                                 // the exact text FixGeneratorValue returns: "0.00" is uncut,
+                                 // On the 170, cribbing_diam doubles as a mode code, matched at
+                                 // two decimals, so "1.0" and "1.00" alike: "0.00" is uncut,
                                  // "1.00" is disabled, "2.00" is oval with crib_hor and crib_ver
                                  // as the two diameters, and any other value is the diameter of a
                                  // circular crib. For example, 58.00 gives a circle of 58.00 on
                                  // both axes.
-                                 switch (this.FixGeneratorValue(new string(jobInfo.eye1.cribbing_diam)))
+                                 switch (decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.cribbing_diam))).ToString("F2"))
                                  {
                                     case "0.00":
                                        j.Right.Generator.CribbingDiameterHorizontal = 0;
@@ -739,7 +739,7 @@ namespace galraVel
                               // Set Generator Cribbing
                               if (j.Com.DeviceType == ComCfg.DeviceTypes.LensMaker170)
                               {
-                                 switch (this.FixGeneratorValue(new string(jobInfo.eye2.cribbing_diam)))
+                                 switch (decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.cribbing_diam))).ToString("F2"))
                                  {
                                     case "0.00":
                                        j.Left.Generator.CribbingDiameterHorizontal = 0;
@@ -839,7 +839,7 @@ namespace galraVel
                               // Set Generator Cribbing
                               if (j.Com.DeviceType == ComCfg.DeviceTypes.LensMaker170)
                               {
-                                 switch (this.FixGeneratorValue(new string(jobInfo.eye1.cribbing_diam)))
+                                 switch (decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.cribbing_diam))).ToString("F2"))
                                  {
                                     case "0.00":
                                        j.Left.Generator.CribbingDiameterHorizontal = 0;

@@ -172,6 +172,9 @@ namespace galraVel
                                         {
 
                                             serialPort.Write("OPC " + StepOneTwoString(j, j.Right.Lens.OPC, j.Left.Lens.OPC) + newline);
+                                            // A step two device takes the eyes to run, and the
+                                            // shape, from the lens names.
+                                            serialPort.Write("NAME " + StepOneTwoString(j, j.Right.Lens.LensName, j.Left.Lens.LensName) + newline);
                                             // Step two sends the type code with "F1" and step one
                                             // with "F0". A type value of 2 goes out as "2.0" here
                                             // and as "2" in step one.

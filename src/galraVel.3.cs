@@ -86,11 +86,11 @@ namespace galraVel
 				lm.eye1.prism_index = mypad(j.Left.Generator.PrismIndex.ToString(),MyPadEnum.PX_XXX);
 				lm.eye1.block_base_curve = mypad(j.Left.Generator.BlockBaseCurve.ToString(),MyPadEnum.PXX_XX);
 				lm.eye1.block_diam = mypad(j.Left.Generator.BlockDiameter.ToString(),MyPadEnum.XX_X);
-				lm.eye1.lens_probe_method = (byte)j.Left.Generator.LensProbeMethod;
+				lm.eye1.lens_probe_method = (byte)('0' + (int)j.Left.Generator.LensProbeMethod);
 				lm.eye1.lap_base = mypad(j.Left.Generator.LapBase.ToString(),MyPadEnum.PXX_XX);
 				lm.eye1.lap_cross = mypad(j.Left.Generator.LapCross.ToString(),MyPadEnum.PXX_XX);
 				lm.eye1.pad_thickness = mypad(j.Left.Generator.PadThickness.ToString(),MyPadEnum.X_XXX);
-				lm.eye1.lap_probe_method = (byte)j.Left.Generator.LapProbeMethod;
+				lm.eye1.lap_probe_method = (byte)('0' + (int)j.Left.Generator.LapProbeMethod);
 			}
 			else
 			{
@@ -113,11 +113,11 @@ namespace galraVel
 				lm.eye1.prism_index = mypad(j.Right.Generator.PrismIndex.ToString(),MyPadEnum.PX_XXX);
 				lm.eye1.block_base_curve = mypad(j.Right.Generator.BlockBaseCurve.ToString(),MyPadEnum.PXX_XX);
 				lm.eye1.block_diam = mypad(j.Right.Generator.BlockDiameter.ToString(),MyPadEnum.XX_X);
-				lm.eye1.lens_probe_method = (byte)j.Right.Generator.LensProbeMethod;
+				lm.eye1.lens_probe_method = (byte)('0' + (int)j.Right.Generator.LensProbeMethod);
 				lm.eye1.lap_base = mypad(j.Right.Generator.LapBase.ToString(),MyPadEnum.PXX_XX);
 				lm.eye1.lap_cross = mypad(j.Right.Generator.LapCross.ToString(),MyPadEnum.PXX_XX);
 				lm.eye1.pad_thickness = mypad(j.Right.Generator.PadThickness.ToString(),MyPadEnum.X_XXX);
-				lm.eye1.lap_probe_method = (byte)j.Right.Generator.LapProbeMethod;
+				lm.eye1.lap_probe_method = (byte)('0' + (int)j.Right.Generator.LapProbeMethod);
 
 				if (j.JobSide == Job.JobSides.Both)
 				{
@@ -140,11 +140,11 @@ namespace galraVel
 					lm.eye2.prism_index = mypad(j.Left.Generator.PrismIndex.ToString(),MyPadEnum.PX_XXX);
 					lm.eye2.block_base_curve = mypad(j.Left.Generator.BlockBaseCurve.ToString(),MyPadEnum.PXX_XX);
 					lm.eye2.block_diam = mypad(j.Left.Generator.BlockDiameter.ToString(),MyPadEnum.XX_X);
-					lm.eye2.lens_probe_method = (byte)j.Left.Generator.LensProbeMethod;
+					lm.eye2.lens_probe_method = (byte)('0' + (int)j.Left.Generator.LensProbeMethod);
 					lm.eye2.lap_base = mypad(j.Left.Generator.LapBase.ToString(),MyPadEnum.PXX_XX);
 					lm.eye2.lap_cross = mypad(j.Left.Generator.LapCross.ToString(),MyPadEnum.PXX_XX);
 					lm.eye2.pad_thickness = mypad(j.Left.Generator.PadThickness.ToString(),MyPadEnum.X_XXX);
-					lm.eye2.lap_probe_method = (byte)j.Left.Generator.LapProbeMethod;
+					lm.eye2.lap_probe_method = (byte)('0' + (int)j.Left.Generator.LapProbeMethod);
 				}
 			}
 			return lm;

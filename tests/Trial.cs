@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 
+// Mono's WinForms is not safe to use from two threads at once: the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace galraVel.Tests {
 	/// <summary>
 	/// Creates the library object as a user does who reads the trial notice and picks

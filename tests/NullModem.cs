@@ -1,0 +1,25 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace galraVel.Tests {
+	/// <summary>
+	/// A null-modem pair made by socat: COM&lt;a&gt; and COM&lt;b&gt; in the working folder are
+	/// the two ends. Each test takes its own pair of numbers.
+	/// </summary>
+	sealed class NullModem : IDisposable {
+		readonly Process socat;
+
+		public NullModem(int a, int b) {
+			socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=COM" + a + " pty,raw,echo=0,link=COM" + b) { UseShellExecute = false });
+			for (int i = 0; i < 100 && !(File.Exists("COM" + a) && File.Exists("COM" + b)); i++)
+				Thread.Sleep(50);
+		}
+
+		public void Dispose() {
+			socat.Kill();
+			socat.WaitForExit();
+		}
+	}
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace galraVel.Tests {
+	public class StepOneTwoTests {
+		internal static Dictionary<string, Job> Jobs() {
+			var both = new Job { JobNumber = "101", JobSide = Job.JobSides.Both, JobSuccess = true };
+			var right = new Job { JobNumber = "102", JobSide = Job.JobSides.Right, JobSuccess = true };
+			foreach (Job j in new[] { both, right }) {
+				foreach (SideData s in new[] { j.Right, j.Left }) {
+					s.Lens.BlankDiameter = 70;
+					s.Lens.BlankFront = 4.25M;
+					s.Lens.LensName = "SV";
+					s.Prescription.CylinderAxis = 90;
+					s.Prescription.SpherePower = -1.5M;
+					s.Tracer.FrameA = 50;
+					s.Tracer.DistanceBetweenLenses = 18;
+				}
+				j.Right.Tracer.Shape = galraVel.ShapeFromDouble(galraVel.GetSquare(400, 20));
+			}
+			foreach (Job j in new[] { both, right }) {
+				j.Right.Generator.CribbingDiameterHorizontal = 2;
+				j.Right.Generator.Base = 6.25M;
+				j.Right.Generator.LensProbeMethod = GeneratorData.LensProbeMethods.OffCenter;
+				j.Right.Generator.LapProbeMethod = GeneratorData.LapProbeMethods.Off;
+				j.Left.Generator.CribbingDiameterHorizontal = 58;
+				j.Left.Generator.LensProbeMethod = GeneratorData.LensProbeMethods.PreCut;
+				j.Left.Generator.LapProbeMethod = GeneratorData.LapProbeMethods.ReTrue;
+			}
+			both.Left.Lens.BlankFront = 5.5M;
+			both.Left.Prescription.CylinderAxis = 180;
+			return new Dictionary<string, Job> { { "101", both }, { "102", right } };
+		}
+
+		internal static galraVel Host(ComCfg.DeviceTypes type, int port, List<string> asked) {
+			galraVel host = Trial.Create();
+			var jobs = Jobs();
+			host.OnHostNeedJob += (s, e) => {
+				asked.Add(e.JobNumber);
+				Job j;
+				return jobs.TryGetValue(e.JobNumber, out j) ? j : new Job { JobSuccess = false };
+			};
+			host.HostStart(new ComCfg { DeviceType = type, Port = port.ToString() });
+			return host;
+		}
+
+		internal static Job Get(galraVel device, ComCfg.DeviceTypes type, int port, string number) {
+			var j = new Job { JobNumber = number };
+			j.Com.DeviceType = type;
+			j.Com.Port = port.ToString();
+			device.DeviceStart(j);
+			try {
+				return device.DeviceGet(j);
+			}
+			finally {
+				device.DeviceStop();
+			}
+		}
+
+		[Fact]
+		public void StepOneDeviceGetsJobsFromTheHost() {
+			var asked = new List<string>();
+			using (new NullModem(11, 12)) {
+				galraVel host = Host(ComCfg.DeviceTypes.StepOne, 11, asked);
+				host.bDebugInputOutput = true;
+				File.Delete("GalraVelDebugData.In");
+				galraVel device = Trial.Create();
+				try {
+					Job both = Get(device, ComCfg.DeviceTypes.StepOne, 12, "00101");
+					Assert.True(both.JobSuccess, both.JobResponse);
+					Assert.Equal("101", both.JobNumber);
+					Assert.Equal(Job.JobSides.Both, both.JobSide);
+					Assert.Equal(4.25M, both.Right.Lens.BlankFront);
+					Assert.Equal(5.5M, both.Left.Lens.BlankFront);
+					Assert.Equal(180M, both.Left.Prescription.CylinderAxis);
+					double[] shape = galraVel.ShapeToDouble(both.Right.Tracer.Shape);
+					Assert.Equal(100, shape.Length);
+					Assert.Equal(20.0, shape[0], 1);
+					Assert.Equal(both.Right.Tracer.Shape, both.Left.Tracer.Shape);
+
+					Job right = Get(device, ComCfg.DeviceTypes.StepOne, 12, "102");
+					Assert.True(right.JobSuccess, right.JobResponse);
+					Assert.Equal(Job.JobSides.Right, right.JobSide);
+					Assert.Equal(0M, right.Left.Lens.BlankFront);
+					Assert.Equal("", right.Left.Tracer.Shape);
+
+					Job unknown = Get(device, ComCfg.DeviceTypes.StepOne, 12, "999");
+					Assert.False(unknown.JobSuccess);
+					Assert.Equal(new[] { "101", "102", "999" }, asked);
+					Assert.Equal("BL1\r\n00101\r\nBL1\r\n102\r\nBL1\r\n999\r\n", File.ReadAllText("GalraVelDebugData.In"));
+				}
+				finally {
+					host.HostStop();
+				}
+			}
+		}
+	
+		[Fact]
+		public void StepTwoDeviceGetsJobsFromTheHost() {
+			var asked = new List<string>();
+			using (new NullModem(13, 14)) {
+				galraVel host = Host(ComCfg.DeviceTypes.StepTwo, 13, asked);
+				galraVel device = Trial.Create();
+				try {
+					Job both = Get(device, ComCfg.DeviceTypes.StepTwo, 14, "101");
+					Assert.True(both.JobSuccess, both.JobResponse);
+					Assert.Equal(Job.JobSides.Both, both.JobSide);
+					Assert.Equal("SV", both.Left.Lens.LensName);
+					Assert.Equal(-1.5M, both.Right.Prescription.SpherePower);
+					Assert.Equal(180M, both.Left.Prescription.CylinderAxis);
+					Assert.Equal(5.5M, both.Left.Lens.BlankFront);
+					Assert.Equal(100, galraVel.ShapeToDouble(both.Right.Tracer.Shape).Length);
+					Assert.Equal(both.Right.Tracer.Shape, both.Left.Tracer.Shape);
+					Assert.Equal(new[] { "101" }, asked);
+				}
+				finally {
+					host.HostStop();
+				}
+			}
+		}
+	}
+}
