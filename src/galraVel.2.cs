@@ -392,15 +392,16 @@ namespace galraVel
                     serialPort.Write(respb, 0, respb.Length);
 
                     //Convert information to a job
-                    j.JobNumber = trace.jobnum.ToString();
+                    j.JobNumber = new string(trace.jobnum).Trim('\0', ' ');
                     j.Right.Tracer.DistanceBetweenLenses = (decimal)trace.dbl;
                     // The start point and the points are in hundredths: 1234 becomes "12.34". The
-                    // shape is the start point followed by the first 511 entries of points.
+                    // shape is the start point followed by the first 511 entries of points, one
+                    // to a line.
                     double startpoint = (double)trace.startpoint / 100d;
                     string _shape = startpoint.ToString("F2");
                     for (int jj = 0; jj < 511; jj++)
                     {
-                        _shape += ((double)trace.points[jj] / 100d).ToString("F2");
+                        _shape += "\r\n" + ((double)trace.points[jj] / 100d).ToString("F2");
                     }
                     j.Right.Tracer.Shape = _shape;
 
@@ -419,13 +420,14 @@ namespace galraVel
                 }
                 else if (wecoescapetrig == true) //removes escape sequence and replaces the correct character
                 {
-                    // While the escape flag is set, every stored byte keeps only its low 7 bits,
-                    // so 0x9B is stored as 0x1B. Only a start byte or WecoReset clears the flag.
-                    // Start and end bytes are tested before this branch, so they are never masked.
+                    // The byte after an escape keeps only its low 7 bits, so 0x9B is stored as
+                    // 0x1B. Start and end bytes are tested before this branch, so they are never
+                    // masked.
                     if (currentwecopacketpos < currentwecopacket.Length)
                     {
                         currentwecopacket[currentwecopacketpos++] = (byte)(b[i] & (int)0x7F);
                     }
+                    wecoescapetrig = false;
                 }
                 else if (b[i] == esc)
                 {

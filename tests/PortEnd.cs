@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+namespace galraVel.Tests {
+	/// <summary>
+	/// The machine's end of a NullModem pair, for a test that plays a tracer: it writes raw bytes
+	/// and collects what the host answers.
+	/// </summary>
+	sealed class PortEnd : IDisposable {
+		readonly FileStream output;
+		readonly List<byte> got = new List<byte>();
+
+		public PortEnd(int port) {
+			output = new FileStream("COM" + port, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+			var input = new FileStream("COM" + port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+			new Thread(() => {
+				byte[] b = new byte[4096];
+				try {
+					for (int n; (n = input.Read(b, 0, b.Length)) > 0; )
+						lock (got) {
+							for (int i = 0; i < n; i++)
+								got.Add(b[i]);
+							Monitor.PulseAll(got);
+						}
+				}
+				catch (IOException) {
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		public void Write(byte[] b) {
+			output.Write(b, 0, b.Length);
+			output.Flush();
+		}
+
+		/// <summary>
+		/// Waits up to five seconds for count bytes and returns all that came.
+		/// </summary>
+		public byte[] Received(int count) {
+			lock (got) {
+				DateTime until = DateTime.Now.AddSeconds(5);
+				while (got.Count < count && DateTime.Now < until)
+					Monitor.Wait(got, 100);
+				return got.ToArray();
+			}
+		}
+
+		public void Dispose() {
+			output.Close();
+		}
+	}
+}
