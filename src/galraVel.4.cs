@@ -328,7 +328,7 @@ namespace galraVel
                                     j.Right.Surface.HeightMatrix[n] = new HeightData();
                                     if (surz[n] != null)
                                     {
-                                        j.Right.Surface.HeightMatrix[n].Row = surz[n].ToString();
+                                        j.Right.Surface.HeightMatrix[n].Row = ((OMALine)surz[n]).datastring;
                                     }
                                     else
                                     {
@@ -362,7 +362,7 @@ namespace galraVel
                                     j.Left.Surface.HeightMatrix[n] = new HeightData();
                                     if (surz[n] != null)
                                     {
-                                        j.Left.Surface.HeightMatrix[n].Row = surz[n].ToString();
+                                        j.Left.Surface.HeightMatrix[n].Row = ((OMALine)surz[n]).datastring;
                                     }
                                 }
 

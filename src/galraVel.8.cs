@@ -362,18 +362,13 @@ namespace galraVel
                                                         if (hostEventHandler != null)
                                                         {
                                                             Job j = new Job();
-                                                            string sides = "B";
-                                                            if (j.JobSide == Job.JobSides.Left)
-                                                                sides = "L";
-                                                            else if (j.JobSide == Job.JobSides.Right)
-                                                                sides = "R";
                                                             j.JobNumber = fjobid;
                                                             j.OMA.OMADeviceID = dev;
                                                             j.OMA.OMAHostID = "galraVel";
                                                             if (OMAD.ContainsKey(dev) && OMAD[dev] != null)
                                                                 j.OMA.OMAFields = OMAD[dev].ToString();
                                                             if (OMADEV.ContainsKey(dev) && OMADEV[dev] != null)
-                                                                j.OMA.OMADeviceID = OMADEV[dev].ToString();
+                                                                j.OMA.OMADeviceType = OMADEV[dev].ToString();
                                                             if (OMAVER.ContainsKey(dev) && OMAVER[dev] != null)
                                                                 j.OMA.OMAVersion = OMAVER[dev].ToString();
                                                             if (OMAVENDOR.ContainsKey(dev) && OMAVENDOR[dev] != null)
@@ -407,6 +402,11 @@ namespace galraVel
                                                             else
                                                                 j.OMA.OMADrlFormat = fdrlfmt;
                                                             j = hostEventHandler(this, new OnHostEventArgs(fjobid, j));
+                                                            string sides = "B";
+                                                            if (j.JobSide == Job.JobSides.Left)
+                                                                sides = "L";
+                                                            else if (j.JobSide == Job.JobSides.Right)
+                                                                sides = "R";
                                                             if (!j.JobSuccess)
                                                             {
                                                                 j.Right.Tracer.Shape = CleanShapeString(j.Right.Tracer.Shape);
@@ -427,7 +427,7 @@ namespace galraVel
                                                                 if (OMAD.ContainsKey(dev) && OMAD[dev] != null)
                                                                     j.OMA.OMAFields = OMAD[dev].ToString();
                                                                 if (OMADEV.ContainsKey(dev) && OMADEV[dev] != null)
-                                                                    j.OMA.OMADeviceID = OMADEV[dev].ToString();
+                                                                    j.OMA.OMADeviceType = OMADEV[dev].ToString();
                                                                 if (OMAVER.ContainsKey(dev) && OMAVER[dev] != null)
                                                                     j.OMA.OMAVersion = OMAVER[dev].ToString();
                                                                 if (OMAVENDOR.ContainsKey(dev) && OMAVENDOR[dev] != null)

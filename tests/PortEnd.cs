@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Threading;
+using Xunit;
 
 namespace galraVel.Tests {
 	/// <summary>
@@ -11,6 +13,7 @@ namespace galraVel.Tests {
 	sealed class PortEnd : IDisposable {
 		readonly FileStream output;
 		readonly List<byte> got = new List<byte>();
+		int taken;
 
 		public PortEnd(int port) {
 			output = new FileStream("COM" + port, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
@@ -36,15 +39,24 @@ namespace galraVel.Tests {
 		}
 
 		/// <summary>
-		/// Waits up to five seconds for count bytes and returns all that came.
+		/// Waits up to five seconds for the text end and returns what came before it and the end
+		/// itself; later calls go on from there. Bytes are read as Latin-1, one char each.
 		/// </summary>
-		public byte[] Received(int count) {
+		public string Next(string end) {
 			lock (got) {
 				DateTime until = DateTime.Now.AddSeconds(5);
-				while (got.Count < count && DateTime.Now < until)
+				int at;
+				while ((at = Text().IndexOf(end, taken, StringComparison.Ordinal)) < 0 && DateTime.Now < until)
 					Monitor.Wait(got, 100);
-				return got.ToArray();
+				Assert.True(at >= 0, "no " + end + " in " + Text().Substring(taken));
+				string s = Text().Substring(taken, at + end.Length - taken);
+				taken = at + end.Length;
+				return s;
 			}
+		}
+
+		string Text() {
+			return Encoding.GetEncoding(28591).GetString(got.ToArray());
 		}
 
 		public void Dispose() {

@@ -34,13 +34,15 @@ namespace galraVel.Tests {
 			return new Dictionary<string, Job> { { "101", both }, { "102", right } };
 		}
 
-		internal static galraVel Host(ComCfg.DeviceTypes type, int port, List<string> asked) {
+		internal static galraVel Host(ComCfg.DeviceTypes type, int port, List<string> asked, List<Job> passed = null) {
 			galraVel host = Trial.Create();
 			var jobs = Jobs();
 			host.OnHostNeedJob += (s, e) => {
 				asked.Add(e.JobNumber);
+				if (passed != null)
+					passed.Add(e.j);
 				Job j;
-				return jobs.TryGetValue(e.JobNumber, out j) ? j : new Job { JobSuccess = false };
+				return jobs.TryGetValue(e.JobNumber, out j) ? j : new Job { JobSuccess = false, JobResponse = "No such job" };
 			};
 			host.HostStart(new ComCfg { DeviceType = type, Port = port.ToString() });
 			return host;

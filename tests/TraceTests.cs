@@ -18,7 +18,7 @@ namespace galraVel.Tests {
 			return host;
 		}
 
-		static Job Next(BlockingCollection<Job> got) {
+		internal static Job Next(BlockingCollection<Job> got) {
 			Job j;
 			Assert.True(got.TryTake(out j, 5000), "no job reached OnHostGotJob");
 			return j;
@@ -66,7 +66,7 @@ namespace galraVel.Tests {
 						tracer.Write(WecoFrame(trace));
 
 						Job j = Next(got);
-						Assert.Equal(0x06, tracer.Received(1)[0]);
+						Assert.Equal("\x06", tracer.Next("\x06"));
 						Assert.Equal("123456", j.JobNumber);
 						Assert.Equal(25M, j.Right.Tracer.DistanceBetweenLenses);
 						Assert.Equal(25M, j.Left.Tracer.DistanceBetweenLenses);
@@ -95,7 +95,7 @@ namespace galraVel.Tests {
 						string rows = galraVel.ShapeFromDouble(shape) + "\r\n";
 						tracer.Write(Encoding.ASCII.GetBytes("\x06\r\nJOB 777\r\nID OP1\r\nCIR3 152.40 151.80\r\nAB 50.00 40.00\r\nDBL 18.00\r\nMBD 65\r\n" + rows + "\x04"));
 						Job j = Next(got);
-						Assert.Equal(new byte[] { 0x06, 0x06 }, tracer.Received(2));
+						Assert.Equal("\x06\x06", tracer.Next("\x06") + tracer.Next("\x06"));
 						Assert.Equal("777", j.JobNumber);
 						Assert.Equal("OP1", j.OMA.OMAOperatorID);
 						Assert.Equal(152.40M, j.Right.Tracer.Circumference);
