@@ -95,6 +95,7 @@ namespace galraVel
                                         HostNetworkBuffers.Add(sbuffer);
                                         IPEndPoint endpoint = new IPEndPoint(System.Net.IPAddress.Parse(sip), Convert.ToInt32(sport));
                                         mysocket.Connect(endpoint);
+                                        OMAAddBuffers();
                                         HostNetworkWaitForData(isocket);
                                     }
 

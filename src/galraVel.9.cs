@@ -363,8 +363,11 @@ namespace galraVel
             // order, so that one index addresses both lists and serves as the receive state.
             int id = HostNetworkSockets.Add(tcpClient);
             HostNetworkBuffers.Add(dat);
-            HostNetworkWaitForData(id);
+            // The packet slot comes first, as data may arrive as soon as the receive is armed.
             OMAAddBuffers();
+            HostNetworkWaitForData(id);
+            // Accepting again lets further clients connect.
+            HostNetworkListener.BeginAccept(new AsyncCallback(OnHostNetworkClientConnect), null);
         }
 
         private void HostNetworkWaitForData(int SocketID)

@@ -10,8 +10,13 @@ namespace galraVel.Tests {
 	/// </summary>
 	sealed class NullModem : IDisposable {
 		readonly Process socat;
+		readonly string[] links;
 
 		public NullModem(int a, int b) {
+			// A link left by an earlier run would point at another test's terminal.
+			links = new[] { "COM" + a, "COM" + b };
+			foreach (string link in links)
+				File.Delete(link);
 			socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=COM" + a + " pty,raw,echo=0,link=COM" + b) { UseShellExecute = false });
 			for (int i = 0; i < 100 && !(File.Exists("COM" + a) && File.Exists("COM" + b)); i++)
 				Thread.Sleep(50);
@@ -20,6 +25,8 @@ namespace galraVel.Tests {
 		public void Dispose() {
 			socat.Kill();
 			socat.WaitForExit();
+			foreach (string link in links)
+				File.Delete(link);
 		}
 	}
 }

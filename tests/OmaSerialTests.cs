@@ -94,10 +94,10 @@ namespace galraVel.Tests {
 		/// Sends one packet as a device does, framed 0x1C ... 0x1E 0x1D, and returns the host's
 		/// acknowledgement and answer, acknowledging the answer in turn.
 		/// </summary>
-		internal static string Ask(PortEnd port, Action<byte[]> write, string packet) {
-			write(System.Text.Encoding.ASCII.GetBytes("\u001c" + packet + "\u001e\u001d"));
+		internal static string Ask(PortEnd port, string packet) {
+			port.Write(System.Text.Encoding.ASCII.GetBytes("\u001c" + packet + "\u001e\u001d"));
 			string answer = port.Next("\u001d");
-			write(new byte[] { 0x06 });
+			port.Write(new byte[] { 0x06 });
 			return answer;
 		}
 
@@ -110,23 +110,23 @@ namespace galraVel.Tests {
 				host.HostStart(new ComCfg { DeviceType = ComCfg.DeviceTypes.OMA, Port = "23" });
 				try {
 					using (var tracer = new PortEnd(24)) {
-						Assert.Equal("\u0006\u001cANS=INI\r\nSTATUS=0;\"OK\"\r\n\u001e\u001d", Ask(tracer, tracer.Write, "REQ=INI\r\n"));
+						Assert.Equal("\u0006\u001cANS=INI\r\nSTATUS=0;\"OK\"\r\n\u001e\u001d", Ask(tracer, "REQ=INI\r\n"));
 
 						string ini = "ANS=INI\r\nDEF=SHOP\r\nDEV=TRC\r\nVEN=ACME\r\nD=DBL;SPH\r\n" +
 							"TRCFMT=1;400;E;R;F\r\nTRCFMT=3;1000;E;R;F\r\nTRCFMT=2;800;E;R;F\r\nZFMT=1;400;E;R;F\r\nZFMT=1;800;E;R;F\r\n" +
 							"CRIBFMT=1;100;E;R;F\r\nSTHKFMT=1;400;E;2;R\r\nSTHKFMT=1;400;E;5;R\r\nDRLFMT=A\r\nDRLFMT=E\r\nDRLFMT=B\r\n";
 						Assert.Equal("\u0006\u001cANS=INI\r\nSTATUS=0;\"OK\"\r\nDEF=\"SHOP\";1\r\nTRCFMT=3;1000;E;R;F\r\nZFMT=1;800;E;R;F\r\n" +
-							"CRIBFMT=1;100;E;R;F\r\nSTHKFMT=1;400;E;5;R\r\nDRLFMT=E\r\n\u001e\u001d", Ask(tracer, tracer.Write, ini));
+							"CRIBFMT=1;100;E;R;F\r\nSTHKFMT=1;400;E;5;R\r\nDRLFMT=E\r\n\u001e\u001d", Ask(tracer, ini));
 						host.bRestrictMaxTraceModeToAscii = true;
-						Assert.Contains("DEF=\"SHOP\";2\r\nTRCFMT=1;400;E;R;F\r\nZFMT", Ask(tracer, tracer.Write, ini));
+						Assert.Contains("DEF=\"SHOP\";2\r\nTRCFMT=1;400;E;R;F\r\nZFMT", Ask(tracer, ini));
 
-						Assert.Contains("ANS=9\r\nSTATUS=5;\"Need initialization\"", Ask(tracer, tracer.Write, "REQ=9\r\nJOB=300\r\n"));
+						Assert.Contains("ANS=9\r\nSTATUS=5;\"Need initialization\"", Ask(tracer, "REQ=9\r\nJOB=300\r\n"));
 						Assert.Contains("ANS=2\r\nJOB=300\r\nSTATUS=0;\"OK\"\r\nTRCFMT=1;400;E;R;F\r\n\u001e",
-							Ask(tracer, tracer.Write, "REQ=2\r\nJOB=300\r\nTRCFMT=3;1000;E;R;F\r\nTRCFMT=1;400;E;R;F\r\n"));
+							Ask(tracer, "REQ=2\r\nJOB=300\r\nTRCFMT=3;1000;E;R;F\r\nTRCFMT=1;400;E;R;F\r\n"));
 
 						string upload = "ANS=2\r\nJOB=300\r\nDO=B\r\nDBL=17.50\r\nTRCFMT=1;4;E;R;F\r\nR=2500;2510\r\nR=2520;2530\r\n" +
 							"SURFMT=1;R;B;2;2;0.5;0.5\r\nZZ=1.1;1.2\r\nZZ=1.3;1.4\r\n";
-						Assert.Contains("ANS=2\r\nJOB=300\r\nSTATUS=0", Ask(tracer, tracer.Write, upload));
+						Assert.Contains("ANS=2\r\nJOB=300\r\nSTATUS=0", Ask(tracer, upload));
 						Job j = TraceTests.Next(got);
 						Assert.Equal("300", j.JobNumber);
 						Assert.Equal("TRC", j.OMA.OMADeviceType);

@@ -7,17 +7,25 @@ using Xunit;
 
 namespace galraVel.Tests {
 	/// <summary>
-	/// The machine's end of a NullModem pair, for a test that plays a tracer: it writes raw bytes
-	/// and collects what the host answers.
+	/// The machine's end of a line to the host, a NullModem pair or a socket, for a test that
+	/// plays the machine: it writes raw bytes and collects what the host answers.
 	/// </summary>
 	sealed class PortEnd : IDisposable {
-		readonly FileStream output;
 		readonly List<byte> got = new List<byte>();
 		int taken;
 
-		public PortEnd(int port) {
-			output = new FileStream("COM" + port, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
-			var input = new FileStream("COM" + port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+		readonly Stream output;
+
+		/// <summary>
+		/// One end of a NullModem pair.
+		/// </summary>
+		public PortEnd(int port)
+			: this(new FileStream("COM" + port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1),
+				new FileStream("COM" + port, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1)) {
+		}
+
+		public PortEnd(Stream input, Stream output) {
+			this.output = output;
 			new Thread(() => {
 				byte[] b = new byte[4096];
 				try {
@@ -29,6 +37,8 @@ namespace galraVel.Tests {
 						}
 				}
 				catch (IOException) {
+				}
+				catch (ObjectDisposedException) {
 				}
 			}) { IsBackground = true }.Start();
 		}
