@@ -43,14 +43,12 @@ namespace galraVel {
 			Controls.Add(resultBox);
 
 			y += resultBox.Height + 12;
-			continueButton.Text = "Continue";
-			continueButton.AutoSize = true;
+			SetText(continueButton, "Continue");
 			continueButton.DialogResult = DialogResult.OK;
 			continueButton.Location = new Point(12, y);
 			Controls.Add(continueButton);
 
-			abortButton.Text = "Abort";
-			abortButton.AutoSize = true;
+			SetText(abortButton, "Abort");
 			abortButton.DialogResult = DialogResult.Cancel;
 			abortButton.Location = new Point(200, y);
 			Controls.Add(abortButton);
@@ -68,11 +66,19 @@ namespace galraVel {
 		}
 
 		public void SetContinueText(string text) {
-			continueButton.Text = text;
+			SetText(continueButton, text);
 		}
 
 		public void SetAbortText(string text) {
-			abortButton.Text = text;
+			SetText(abortButton, text);
+		}
+
+		/// <summary>
+		/// The button is sized to its text here: Mono does not resize a button whose text changes.
+		/// </summary>
+		private static void SetText(Button button, string text) {
+			button.Text = text;
+			button.Width = TextRenderer.MeasureText(text, button.Font).Width + 24;
 		}
 
 		public string GetResult() {
