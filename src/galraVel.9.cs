@@ -382,6 +382,10 @@ namespace galraVel
             int id = (int)asyn.AsyncState;
             Socket tcpClient = (System.Net.Sockets.Socket)HostNetworkSockets[id];
             int rec = tcpClient.EndReceive(asyn);
+            // A connection the client closed reads 0 bytes at once, every time: it is not armed
+            // again.
+            if (rec == 0)
+                return;
             byte[] recd0 = (byte[])HostNetworkBuffers[id];
             // Only the rec bytes actually received are copied out. The shared 1024-byte buffer is
             // reused by the next BeginReceive, so the copy must happen before re-arming.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -48,6 +49,13 @@ namespace galraVel.Tests {
 					Assert.Equal("41", TraceTests.Next(got).JobNumber);
 					Assert.Equal("42", TraceTests.Next(got).JobNumber);
 				}
+
+				// Clients that hang up leave the host idle.
+				a.Close();
+				b.Close();
+				TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+				Thread.Sleep(1000);
+				Assert.True(Process.GetCurrentProcess().TotalProcessorTime - cpu < TimeSpan.FromMilliseconds(500));
 			}
 			finally {
 				a.Close();
