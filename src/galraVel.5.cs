@@ -387,11 +387,11 @@ namespace galraVel
             }
             else if (o.label == "DIA")
             {
-                // One value goes to both sides, with the same parsing rules as DBL. LSIZ writes
-                // this field per side, so a later LSIZ line overrides DIA and a later DIA
+                // Read per side, as FillOMADownload writes it; one value goes to both sides. LSIZ
+                // writes the same field, so a later LSIZ line overrides DIA and a later DIA
                 // overrides LSIZ.
-                j.Right.Lens.BlankDiameter = decimal.Parse(o.datastring);
-                j.Left.Lens.BlankDiameter = decimal.Parse(o.datastring);                
+                j.Right.Lens.BlankDiameter = GetOMASideData("R", o.datastring);
+                j.Left.Lens.BlankDiameter = GetOMASideData("L", o.datastring);
             }
             else if (o.label == "DRILL")
             {
@@ -1767,7 +1767,7 @@ namespace galraVel
                 j.Right.Inspection.ResultsNearPD = (InspectionData.TestResults)(GetOMASideData("R", o.datastring));
                 j.Left.Inspection.ResultsNearPD = (InspectionData.TestResults)(GetOMASideData("L", o.datastring));
             }
-            else if (o.label == "TOLLOCHT")
+            else if (o.label == "TOLOCHT")
             {
                 j.Right.Inspection.ResultsPrismReferencePointHeight = (InspectionData.TestResults)(GetOMASideData("R", o.datastring));
                 j.Left.Inspection.ResultsPrismReferencePointHeight = (InspectionData.TestResults)(GetOMASideData("L", o.datastring));
@@ -1827,7 +1827,7 @@ namespace galraVel
                 // Stored exactly as read, with no trimming or quote removal.
                 j.General.ToleranceProceedure = o.datastring;
             }
-            else if (o.label == "TOLLXMIT")
+            else if (o.label == "TOLXMIT")
             {
                 j.Right.Inspection.ResultsTransmission = (InspectionData.TestResults)(GetOMASideData("R", o.datastring));                
                 j.Left.Inspection.ResultsTransmission = (InspectionData.TestResults)(GetOMASideData("L", o.datastring));

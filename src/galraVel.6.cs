@@ -759,7 +759,7 @@ namespace galraVel
                     }
                     else if (omaField == "FTYP")
                     {
-                        SB.Append(omaField + "=" + j.Frame.FrameType.ToString() + CRLF);
+                        SB.Append(omaField + "=" + ((int)j.Frame.FrameType).ToString() + CRLF);
                     }
                     else if (omaField == "FUPC")
                     {
@@ -1070,7 +1070,7 @@ namespace galraVel
                     {
                         SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.FromLayoutToPrismUp, j.Left.Prescription.FromLayoutToPrismUp) + CRLF);
                     }
-                    else if (omaField == "LDNSGPH")
+                    else if (omaField == "LDSGSPH")
                     {
                         SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.SpherePowerAtLayoutReferencePoint, j.Left.Prescription.SpherePowerAtLayoutReferencePoint) + CRLF);
                     }
@@ -1200,7 +1200,7 @@ namespace galraVel
                     {
                         SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.MinimumEdgeAtCrib, j.Left.Prescription.MinimumEdgeAtCrib) + CRLF);
                     }
-                    else if (omaField == "NOT")
+                    else if (omaField == "NOD")
                     {
                         SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.NearObjectDistance, j.Left.Prescription.NearObjectDistance) + CRLF);
                     }
@@ -1424,8 +1424,7 @@ namespace galraVel
                     }
                     else if (omaField == "THKP")
                     {
-                        // THKP sends ThickestEdgeAngle, the same value as THKA.
-                        SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.ThickestEdgeAngle, j.Left.Prescription.ThickestEdgeAngle) + CRLF);
+                        SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.ThickestEdgeThickness, j.Left.Prescription.ThickestEdgeThickness) + CRLF);
                     }
                     else if (omaField == "THKR")
                     {
@@ -1437,8 +1436,7 @@ namespace galraVel
                     }
                     else if (omaField == "THNP")
                     {
-                        // THNP sends ThinnestEdgeAngle, the same value as THNA.
-                        SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.ThinnestEdgeAngle, j.Left.Prescription.ThinnestEdgeAngle) + CRLF);
+                        SB.Append(omaField + "=" + OMASideString(j.JobSide, j.Right.Prescription.ThinnestEdgeThickness, j.Left.Prescription.ThinnestEdgeThickness) + CRLF);
                     }
                     else if (omaField == "THNR")
                     {

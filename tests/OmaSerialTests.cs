@@ -25,17 +25,25 @@ namespace galraVel.Tests {
 				var got = new BlockingCollection<Job>();
 				host.OnHostGotJob += (s, e) => got.Add(e.j);
 				galraVel device = Trial.Create();
-				Job j = OmaJob("101", "EDG", "DBL;SPH", 22);
+				// Each field is read back under the label it is written with.
+				Job j = OmaJob("101", "EDG", "DBL;SPH;DIA;FTYP;THKP;THNP;NOD;LDSGSPH;TOLXMIT", 22);
 				device.DeviceStart(j);
 				try {
 					j = device.DeviceGet(j);
 					Assert.True(j.JobSuccess, j.JobResponse);
 					Assert.Equal("1", j.OMA.OMADeviceID);
 					Assert.Equal("1;400;E;R;F", j.OMA.OMATracerFormat);
-					Assert.Contains("STATUS=0;\"OK\"\r\nDO=B\r\nDO=B\r\nDBL=18.00\r\nSPH=-1.50;-1.50\r\nTRCFMT=1;400;E;R;F\r\n", j.OMA.OMAOriginalData);
+					Assert.Contains("STATUS=0;\"OK\"\r\nDO=B\r\nDO=B\r\nDBL=18.00\r\nSPH=-1.50;-1.50\r\nDIA=70.00;70.00\r\n", j.OMA.OMAOriginalData);
 					Assert.Equal(Job.JobSides.Both, j.JobSide);
 					Assert.Equal(18M, j.Left.Tracer.DistanceBetweenLenses);
 					Assert.Equal(-1.5M, j.Left.Prescription.SpherePower);
+					Assert.Equal(70M, j.Left.Lens.BlankDiameter);
+					Assert.Equal(FrameData.FrameTypes.Metal, j.Frame.FrameType);
+					Assert.Equal(5.5M, j.Left.Prescription.ThickestEdgeThickness);
+					Assert.Equal(2.25M, j.Left.Prescription.ThinnestEdgeThickness);
+					Assert.Equal(400M, j.Left.Prescription.NearObjectDistance);
+					Assert.Equal(-1.75M, j.Left.Prescription.SpherePowerAtLayoutReferencePoint);
+					Assert.Equal(InspectionData.TestResults.Passed, j.Left.Inspection.ResultsTransmission);
 					double[] shape = galraVel.ShapeToDouble(j.Right.Tracer.Shape);
 					Assert.Equal(400, shape.Length);
 					Assert.Equal(20.0, shape[0], 1);

@@ -19,6 +19,12 @@ namespace galraVel.Tests {
 					s.Tracer.DistanceBetweenLenses = 18;
 				}
 				j.Right.Tracer.Shape = galraVel.ShapeFromDouble(galraVel.GetSquare(400, 20));
+				j.Frame.FrameType = FrameData.FrameTypes.Metal;
+				j.Left.Prescription.ThickestEdgeThickness = 5.5M;
+				j.Left.Prescription.ThinnestEdgeThickness = 2.25M;
+				j.Left.Prescription.NearObjectDistance = 400;
+				j.Left.Prescription.SpherePowerAtLayoutReferencePoint = -1.75M;
+				j.Left.Inspection.ResultsTransmission = InspectionData.TestResults.Passed;
 			}
 			foreach (Job j in new[] { both, right }) {
 				j.Right.Generator.CribbingDiameterHorizontal = 2;
