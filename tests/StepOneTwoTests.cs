@@ -25,8 +25,6 @@ namespace galraVel.Tests {
 				j.Left.Prescription.NearObjectDistance = 400;
 				j.Left.Prescription.SpherePowerAtLayoutReferencePoint = -1.75M;
 				j.Left.Inspection.ResultsTransmission = InspectionData.TestResults.Passed;
-			}
-			foreach (Job j in new[] { both, right }) {
 				j.Right.Generator.CribbingDiameterHorizontal = 2;
 				j.Right.Generator.Base = 6.25M;
 				j.Right.Generator.LensProbeMethod = GeneratorData.LensProbeMethods.OffCenter;
