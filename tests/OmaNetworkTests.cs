@@ -50,12 +50,16 @@ namespace galraVel.Tests {
 					Assert.Equal("42", TraceTests.Next(got).JobNumber);
 				}
 
-				// Clients that hang up leave the host idle.
+				// Clients that hang up leave the host idle; reading their closed sockets again and
+				// again kept a core busy.
 				a.Close();
 				b.Close();
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
 				TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
-				Thread.Sleep(1000);
-				Assert.True(Process.GetCurrentProcess().TotalProcessorTime - cpu < TimeSpan.FromMilliseconds(500));
+				Thread.Sleep(2000);
+				cpu = Process.GetCurrentProcess().TotalProcessorTime - cpu;
+				Assert.True(cpu < TimeSpan.FromMilliseconds(1000), cpu.TotalMilliseconds + " ms of CPU in 2 s");
 			}
 			finally {
 				a.Close();
