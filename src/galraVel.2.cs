@@ -185,10 +185,10 @@ namespace galraVel
                                             serialPort.Write("FCYL " + StepOneTwoString(j, j.Right.Prescription.CylinderAxis, j.Left.Prescription.CylinderAxis, "F2") + newline);
                                             serialPort.Write("OCIN " + StepOneTwoString(j, j.Right.FinishBlocker.OCInFromBlockCenter, j.Left.FinishBlocker.OCInFromBlockCenter, "F2") + newline);
                                             serialPort.Write("OCDN " + StepOneTwoString(j, j.Right.FinishBlocker.OCDownFromBlockCenter, j.Left.FinishBlocker.OCDownFromBlockCenter, "F2") + newline);
-                                            serialPort.Write("FPD " + StepOneTwoString(j, j.Right.Prescription.FarInterpupillaryDistance, j.Left.Prescription.FarInterpupillaryDistance, "F2") + newline);
+                                            serialPort.Write("PD " + StepOneTwoString(j, j.Right.Prescription.FarInterpupillaryDistance, j.Left.Prescription.FarInterpupillaryDistance, "F2") + newline);
                                             serialPort.Write("NPD " + StepOneTwoString(j, j.Right.Prescription.NearInterpupillaryDistance, j.Left.Prescription.NearInterpupillaryDistance, "F2") + newline);
                                             serialPort.Write("SEGH " + StepOneTwoString(j, j.Right.Prescription.SegHeight, j.Left.Prescription.SegHeight, "F2") + newline);
-                                            serialPort.Write("SEGW " + StepOneTwoString(j, j.Right.Lens.SegWidth, j.Left.Lens.SegWidth, "F2") + newline);
+                                            serialPort.Write("SEG " + StepOneTwoString(j, j.Right.Lens.SegWidth, j.Left.Lens.SegWidth, "F2") + newline);
                                             serialPort.Write("OCH " + StepOneTwoString(j, j.Right.FinishBlocker.OCHeightFromFrameCenter, j.Left.FinishBlocker.OCHeightFromFrameCenter, "F2") + newline);
                                             serialPort.Write("PDA " + StepOneTwoString(j, j.Right.FinishBlocker.PatternDecentrationA, j.Left.FinishBlocker.PatternDecentrationA, "F2") + newline);
                                             serialPort.Write("PDB " + StepOneTwoString(j, j.Right.FinishBlocker.PatternDecentrationB, j.Left.FinishBlocker.PatternDecentrationB, "F2") + newline);

@@ -17,6 +17,8 @@ namespace galraVel.Tests {
 					s.Prescription.SpherePower = -1.5M;
 					s.Tracer.FrameA = 50;
 					s.Tracer.DistanceBetweenLenses = 18;
+					s.Lens.SegWidth = 14;
+					s.Prescription.FarInterpupillaryDistance = 31.5M;
 				}
 				j.Right.Tracer.Shape = galraVel.ShapeFromDouble(galraVel.GetSquare(400, 20));
 				j.Frame.FrameType = FrameData.FrameTypes.Metal;
@@ -117,6 +119,8 @@ namespace galraVel.Tests {
 					Assert.Equal(-1.5M, both.Right.Prescription.SpherePower);
 					Assert.Equal(180M, both.Left.Prescription.CylinderAxis);
 					Assert.Equal(5.5M, both.Left.Lens.BlankFront);
+					Assert.Equal(14M, both.Left.Lens.SegWidth);
+					Assert.Equal(31.5M, both.Left.Prescription.FarInterpupillaryDistance);
 					Assert.Equal(100, galraVel.ShapeToDouble(both.Right.Tracer.Shape).Length);
 					Assert.Equal(both.Right.Tracer.Shape, both.Left.Tracer.Shape);
 					Assert.Equal(new[] { "101" }, asked);
