@@ -175,10 +175,9 @@ namespace galraVel
                                             // A step two device takes the eyes to run, and the
                                             // shape, from the lens names.
                                             serialPort.Write("NAME " + StepOneTwoString(j, j.Right.Lens.LensName, j.Left.Lens.LensName) + newline);
-                                            // Step two sends the type code with "F1" and step one
-                                            // with "F0". A type value of 2 goes out as "2.0" here
-                                            // and as "2" in step one.
-                                            serialPort.Write("TYPE " + StepOneTwoString(j, (int)j.Right.Lens.LensType, (int)j.Left.Lens.LensType, "F1") + newline);
+                                            // The type code is a whole number, "2" rather than "2.0",
+                                            // as a device reads it.
+                                            serialPort.Write("TYPE " + StepOneTwoString(j, (int)j.Right.Lens.LensType, (int)j.Left.Lens.LensType, "F0") + newline);
                                             serialPort.Write("FRNT " + StepOneTwoString(j, j.Right.Lens.BlankFront, j.Left.Lens.BlankFront, "F2") + newline);
                                             serialPort.Write("FSEGIN " + StepOneTwoString(j, j.Right.FinishBlocker.SegInsetFromBlockCenter, j.Left.FinishBlocker.SegInsetFromBlockCenter, "F2") + newline);
                                             serialPort.Write("FSEGDN " + StepOneTwoString(j, j.Right.FinishBlocker.SegDownFromBlockCenter, j.Left.FinishBlocker.SegDownFromBlockCenter, "F2") + newline);

@@ -18,6 +18,7 @@ namespace galraVel.Tests {
 					s.Tracer.FrameA = 50;
 					s.Tracer.DistanceBetweenLenses = 18;
 					s.Lens.SegWidth = 14;
+					s.Lens.LensType = LensData.LensTypes.Progressive;
 					s.Prescription.FarInterpupillaryDistance = 31.5M;
 				}
 				j.Right.Tracer.Shape = galraVel.ShapeFromDouble(galraVel.GetSquare(400, 20));
@@ -120,6 +121,7 @@ namespace galraVel.Tests {
 					Assert.Equal(180M, both.Left.Prescription.CylinderAxis);
 					Assert.Equal(5.5M, both.Left.Lens.BlankFront);
 					Assert.Equal(14M, both.Left.Lens.SegWidth);
+					Assert.Equal(LensData.LensTypes.Progressive, both.Left.Lens.LensType);
 					Assert.Equal(31.5M, both.Left.Prescription.FarInterpupillaryDistance);
 					Assert.Equal(100, galraVel.ShapeToDouble(both.Right.Tracer.Shape).Length);
 					Assert.Equal(both.Right.Tracer.Shape, both.Left.Tracer.Shape);
