@@ -486,14 +486,14 @@ namespace galraVel
             for (int i = 0; i < b.Length; i++)
             {
                 // The 0x06 byte both starts a frame and acknowledges one. Each 0x06 received is
-                // echoed back and starts a new packet.
+                // echoed back and starts a new packet; it is not part of the text, where it
+                // would stick to the first row ("\x06JOB 123" would give job "\x06123").
                 if (b[i] == acksof)
                 {
                     //Send ack
                     serialPort.Write(Encoding.ASCII.GetString(new byte[] { acksof }, 0, 1));
 
                     currentftxpacketpos = 0;
-                    currentftxpacket[currentftxpacketpos++] = b[i];
                 }
                 else if (b[i] == eototrs) //Close of packet //End Of Message
                 {

@@ -93,7 +93,7 @@ namespace galraVel.Tests {
 					using (var tracer = new PortEnd(20)) {
 						double[] shape = galraVel.GetSquare(400, 20);
 						string rows = galraVel.ShapeFromDouble(shape) + "\r\n";
-						tracer.Write(Encoding.ASCII.GetBytes("\x06\r\nJOB 777\r\nID OP1\r\nCIR3 152.40 151.80\r\nAB 50.00 40.00\r\nDBL 18.00\r\nMBD 65\r\n" + rows + "\x04"));
+						tracer.Write(Encoding.ASCII.GetBytes("\x06JOB 777\r\nID OP1\r\nCIR3 152.40 151.80\r\nAB 50.00 40.00\r\nDBL 18.00\r\nMBD 65\r\n" + rows + "\x04"));
 						Job j = Next(got);
 						Assert.Equal("\x06\x06", tracer.Next("\x06") + tracer.Next("\x06"));
 						Assert.Equal("777", j.JobNumber);
