@@ -14,7 +14,8 @@ namespace galraVel.Example {
 		static readonly XmlSerializer serializer = new XmlSerializer(typeof(Job));
 
 		static int Main(string[] args) {
-			if (args.Length < 2 || (args[0] == "host" && args.Length != 3) || (args[0] == "get" && args.Length != 4) || (args[0] == "send" && args.Length != 3)) {
+			int words = args.Length == 0 ? 0 : args[0] == "get" ? 4 : args[0] == "host" || args[0] == "send" ? 3 : 0;
+			if (words == 0 || args.Length != words) {
 				Console.WriteLine("usage: host <port> <devicetype> | get <port> <devicetype> <jobnumber> | send <port> <jobfile.xml>");
 				return 2;
 			}
@@ -35,12 +36,11 @@ namespace galraVel.Example {
 					j.OMA.OMAFields = "DBL;SPH;CYL;AX";
 					j.OMA.OMASupportTracerFormats = "TRCFMT=1;400;E;R;F\r\n";
 					return Report(g, j, g.DeviceGet);
-				case "send":
+				default:
 					Job send = Load(args[2]);
 					send.Com.Port = args[1];
 					return Report(g, send, g.DeviceSend);
 			}
-			return 2;
 		}
 
 		static ComCfg.DeviceTypes Type(string name) {
