@@ -40,10 +40,11 @@ namespace galraVel
                     ipos = (int)HostPacketPos[Channel + 1];
                     tbuffer = (byte[])HostPacket[Channel + 1];
                     if (tbuffer.Length > 3)
-                        for (int i1 = (ipos / 2); i1 < (ipos - 1); i1++)
+                        for (int i1 = (ipos / 2); i1 < ipos; i1++)
                         {
+                            // The closing GS is not stored, so a RS in the last stored byte ends the packet too.
                             if (tbuffer[i1] == OMA_CAN)
-                                if (tbuffer[i1 + 1] == 'C' || tbuffer[i1 + 1] == OMA_HOST_END || tbuffer[i1 + 1] == 13)
+                                if (i1 + 1 == ipos || tbuffer[i1 + 1] == 'C' || tbuffer[i1 + 1] == OMA_HOST_END || tbuffer[i1 + 1] == 13)
                                     ipos = i1 - 1;
                         }
 

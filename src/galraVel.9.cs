@@ -351,12 +351,23 @@ namespace galraVel
             HostNetworkListener.Listen(10);
 
             //Start to accept the Clients and buffer the data recevied 
-            HostNetworkListener.BeginAccept(new AsyncCallback(OnHostNetworkClientConnect), null);
+            HostNetworkListener.BeginAccept(new AsyncCallback(OnHostNetworkClientConnect), HostNetworkListener);
         }
 
         private void OnHostNetworkClientConnect(IAsyncResult asyn)
         {
-            Socket tcpClient = HostNetworkListener.EndAccept(asyn);
+            // Each accept carries its own listener. HostNetworkStop closes it, which completes the
+            // pending accept, and the accept loop ends there.
+            Socket listener = (Socket)asyn.AsyncState;
+            Socket tcpClient;
+            try
+            {
+                tcpClient = listener.EndAccept(asyn);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
             byte[] dat = new byte[1024];
 
             // ArrayList.Add returns the new index. The socket and its buffer are added in the same
@@ -367,7 +378,7 @@ namespace galraVel
             OMAAddBuffers();
             HostNetworkWaitForData(id);
             // Accepting again lets further clients connect.
-            HostNetworkListener.BeginAccept(new AsyncCallback(OnHostNetworkClientConnect), null);
+            listener.BeginAccept(new AsyncCallback(OnHostNetworkClientConnect), listener);
         }
 
         private void HostNetworkWaitForData(int SocketID)
@@ -381,9 +392,17 @@ namespace galraVel
         {
             int id = (int)asyn.AsyncState;
             Socket tcpClient = (System.Net.Sockets.Socket)HostNetworkSockets[id];
-            int rec = tcpClient.EndReceive(asyn);
-            // A connection the client closed reads 0 bytes at once, every time: it is not armed
-            // again.
+            int rec;
+            try
+            {
+                rec = tcpClient.EndReceive(asyn);
+            }
+            catch (SocketException)
+            {
+                rec = 0;
+            }
+            // A connection the client closed reads 0 bytes at once, every time, and one it reset
+            // throws: neither is armed again.
             if (rec == 0)
                 return;
             byte[] recd0 = (byte[])HostNetworkBuffers[id];

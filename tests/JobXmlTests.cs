@@ -4,7 +4,7 @@ using Xunit;
 
 namespace galraVel.Tests {
 	public class JobXmlTests {
-		static string Xml(Job j) {
+		internal static string Xml(Job j) {
 			var w = new StringWriter();
 			new XmlSerializer(typeof(Job)).Serialize(w, j);
 			return w.ToString();

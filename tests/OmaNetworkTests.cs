@@ -60,6 +60,16 @@ namespace galraVel.Tests {
 				Thread.Sleep(2000);
 				cpu = Process.GetCurrentProcess().TotalProcessorTime - cpu;
 				Assert.True(cpu < TimeSpan.FromMilliseconds(1000), cpu.TotalMilliseconds + " ms of CPU in 2 s");
+
+				// A client that goes away with data unread resets its connection; the next client is
+				// still answered.
+				using (PortEnd reset = Connect(out a)) {
+					OmaSerialTests.Ask(reset, "REQ=INI\r\n");
+					a.LingerState = new LingerOption(true, 0);
+					a.Close();
+				}
+				using (PortEnd next = Connect(out b))
+					Assert.Contains("STATUS=0", OmaSerialTests.Ask(next, "REQ=INI\r\n"));
 			}
 			finally {
 				a.Close();

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Xunit;
 
 namespace galraVel.Tests {
@@ -144,6 +146,10 @@ namespace galraVel.Tests {
 						Assert.Equal(galraVel.ShapeFlipSideLeft(j.Right.Tracer.Shape), j.Left.Tracer.Shape);
 						Assert.Equal(new[] { "1.1;1.2", "1.3;1.4" }, j.Right.Surface.HeightMatrix.Select(h => h.Row));
 						Assert.Equal(SurfaceData.SurfaceSides.Back, j.Right.Surface.SurfaceSide);
+
+						// The job goes through XmlSerializer and back; the packet text ends before the RS.
+						Job back = (Job)new XmlSerializer(typeof(Job)).Deserialize(new StringReader(JobXmlTests.Xml(j)));
+						Assert.EndsWith("ZZ=1.3;1.4", back.OMA.OMAOriginalData);
 					}
 				}
 				finally {
