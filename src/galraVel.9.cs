@@ -371,7 +371,7 @@ namespace galraVel
             byte[] dat = new byte[1024];
 
             // ArrayList.Add returns the new index. The socket and its buffer are added in the same
-            // order, so that one index addresses both lists and serves as the receive state.
+            // order, so that one index addresses both lists.
             int id = HostNetworkSockets.Add(tcpClient);
             HostNetworkBuffers.Add(dat);
             // The packet slot comes first, as data may arrive as soon as the receive is armed.
@@ -385,13 +385,14 @@ namespace galraVel
         {
             Socket tcpClient = (System.Net.Sockets.Socket)HostNetworkSockets[SocketID];
             byte[] dat = (byte[])HostNetworkBuffers[SocketID];
-            tcpClient.BeginReceive(dat, 0, dat.Length, SocketFlags.None, new AsyncCallback(OnHostNetworkDataReceived), SocketID);
+            tcpClient.BeginReceive(dat, 0, dat.Length, SocketFlags.None, new AsyncCallback(OnHostNetworkDataReceived), tcpClient);
         }
 
         private void OnHostNetworkDataReceived(IAsyncResult asyn)
         {
-            int id = (int)asyn.AsyncState;
-            Socket tcpClient = (System.Net.Sockets.Socket)HostNetworkSockets[id];
+            // Each receive carries its own socket. HostNetworkStop closes it, which completes the
+            // pending receive, and replaces the lists, so its index is looked up afresh.
+            Socket tcpClient = (Socket)asyn.AsyncState;
             int rec;
             try
             {
@@ -401,9 +402,15 @@ namespace galraVel
             {
                 rec = 0;
             }
-            // A connection the client closed reads 0 bytes at once, every time, and one it reset
-            // throws: neither is armed again.
-            if (rec == 0)
+            catch (ObjectDisposedException)
+            {
+                rec = 0;
+            }
+            int id = HostNetworkSockets.IndexOf(tcpClient);
+            // A connection the client closed reads 0 bytes at once, every time, one it reset
+            // throws, and one HostNetworkStop closed is disposed and no longer listed: none is
+            // armed again.
+            if (rec == 0 || id < 0)
                 return;
             byte[] recd0 = (byte[])HostNetworkBuffers[id];
             // Only the rec bytes actually received are copied out. The shared 1024-byte buffer is

@@ -77,15 +77,21 @@ namespace galraVel.Tests {
 				host.HostNetworkStop();
 			}
 
-			// Stopped, the port is free again and the tables start anew.
+			// Stopped, the port is free again and the tables start anew, also when a machine is
+			// still connected as the host starts again.
 			host.HostNetworkStart();
 			try {
-				using (PortEnd again = Connect(out a))
-					Assert.Equal("1", Trace(again, "43"));
+				using (PortEnd staying = Connect(out b)) {
+					Assert.Contains("STATUS=0", OmaSerialTests.Ask(staying, "REQ=INI\r\n"));
+					host.HostNetworkStart();
+					using (PortEnd again = Connect(out a))
+						Assert.Equal("1", Trace(again, "43"));
+				}
 				Assert.Equal("43", TraceTests.Next(got).JobNumber);
 			}
 			finally {
 				a.Close();
+				b.Close();
 				host.HostNetworkStop();
 			}
 		}
