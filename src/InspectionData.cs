@@ -9,12 +9,8 @@ namespace galraVel
     [XmlRoot("InspectionData")]
     public class InspectionData
     {
-        /// <summary>
-        /// The only result with no initializer, so it starts as Failed (0) rather than Unknown,
-        /// unlike every other result field.
-        /// </summary>
         [XmlElement("ResultsSpherePower")]
-        public TestResults ResultsSpherePower;
+        public TestResults ResultsSpherePower = TestResults.Unknown;
         /// <summary>
         /// Written by name in XML; NotTested is 9, so it cannot be checked as the next value after
         /// Passed, and any check like value &gt; 0 also counts NotTested.

@@ -40,15 +40,15 @@ namespace galraVel {
 
 		/// <summary>
 		/// Resamples the closed path into dstpoints radii, measured from the centre of the path's
-		/// bounding box rather than from the path origin. Index 0 points along +Y, because x uses
-		/// sine and y uses cosine. Each radius is divided by sizeconversion, so the result is back
-		/// in shape units.
+		/// bounding box, or from the path origin when frombounds is false. Index 0 points along +Y,
+		/// because x uses sine and y uses cosine. Each radius is divided by sizeconversion, so the
+		/// result is back in shape units.
 		/// </summary>
-		public static double[] GetShapeFromGP(GraphicsPath pp, int dstpoints, double smallestinside) {
+		public static double[] GetShapeFromGP(GraphicsPath pp, int dstpoints, double smallestinside, bool frombounds = true) {
 			double[] shape = new double[dstpoints];
 
-			decimal cx = (decimal)pp.GetBounds().Left + (decimal)pp.GetBounds().Width / (decimal)2;
-			decimal cy = (decimal)pp.GetBounds().Top + (decimal)pp.GetBounds().Height / (decimal)2;
+			decimal cx = frombounds ? (decimal)pp.GetBounds().Left + (decimal)pp.GetBounds().Width / (decimal)2 : 0;
+			decimal cy = frombounds ? (decimal)pp.GetBounds().Top + (decimal)pp.GetBounds().Height / (decimal)2 : 0;
 			decimal offby = (decimal)radiateoutby;
 			decimal smallest = (decimal)smallestinside;
 
@@ -505,8 +505,10 @@ namespace galraVel {
 				}
 			}
 
-			if (logHandler != null) {
-				logHandler(this, new OnLogEventArgs(s));
+			// Read once, as another thread may remove the last handler meanwhile.
+			OnLogEventHandler handler = logHandler;
+			if (handler != null) {
+				handler(this, new OnLogEventArgs(s));
 			}
 		}
 
@@ -917,7 +919,8 @@ namespace galraVel {
 			pp.AddPolygon(p);
 			pp.CloseAllFigures();
 
-			double[] spt = galraVel.GetShapeFromGP(pp, dst.Length, smallestval);
+			// Measured from the origin, which the shape has moved away from.
+			double[] spt = galraVel.GetShapeFromGP(pp, dst.Length, smallestval, false);
 			pp.Dispose();
 
 			return spt;

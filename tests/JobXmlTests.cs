@@ -36,6 +36,10 @@ namespace galraVel.Tests {
 			Assert.Equal(90M, back.Left.Prescription.CylinderAxis);
 			Assert.Equal(new[] { 25.0, 26.5, 24.75 }, galraVel.ShapeToDouble(back.Right.Tracer.Shape));
 			Assert.Equal("12", back.ExtraInfo[0].ExtraInfoData);
+
+			// A result left out, as for a test that was not run, reads as Unknown.
+			var none = (InspectionData)new XmlSerializer(typeof(InspectionData)).Deserialize(new StringReader("<InspectionData />"));
+			Assert.Equal(InspectionData.TestResults.Unknown, none.ResultsSpherePower);
 		}
 	}
 }

@@ -88,6 +88,9 @@ namespace galraVel.Tests {
 					Near(10, r);
 			Assert.Equal("Decentered -2.00 0.00", File.ReadAllText("center.txt").Trim());
 			Assert.Same(off = Circle(10, 0, 0), galraVel.CenterShape(off));
+			double[] moved = galraVel.ShapeDecenter(off, 3, 0), expected = Circle(10, 3, 0);
+			for (int i = 0; i < N; i++)
+				Near(expected[i], moved[i]);
 		}
 
 		[Fact]
