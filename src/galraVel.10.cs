@@ -24,8 +24,9 @@ namespace galraVel
             // false and JobResponse unchanged.
             switch (j.Com.DeviceType)
             {
-               // StepOne sends BL1, needs ACK in reply, then sends the job number and collects
-               // text until EOT or DC2 arrives or 10 seconds pass.
+               // StepOne sends BL1, needs ACK in reply, then sends the job number, needs ACK again
+               // (NAK means not found) and collects text until EOT or DC2 arrives or 10 seconds
+               // pass.
                case ComCfg.DeviceTypes.StepOne:
                {
                   const char EOT = (char) 4;
@@ -43,6 +44,7 @@ namespace galraVel
                   if(c == ACK)
                   {
                      this.serialPort.WriteLine(j.JobNumber);
+                     c = (char) this.serialPort.ReadChar();
 
                      if(c == ACK)
                      {
@@ -269,6 +271,7 @@ namespace galraVel
                   if(c == ACK)
                   {
                      this.serialPort.WriteLine(j.JobNumber);
+                     c = (char) this.serialPort.ReadChar();
 
                      if(c == ACK)
                      {
@@ -594,8 +597,8 @@ namespace galraVel
                   }
 
 
-                  // Append last Char read to buffer if it is the ETX
-                  if(tmpBuffer_read == LMETX)
+                  // Append last Char read to buffer if it is the ETX that ends a frame
+                  if(tmpBuffer_read == LMETX && numRead != -1)
                   {
                      buffer_read[numRead] = tmpBuffer_read;
 
@@ -679,7 +682,7 @@ namespace galraVel
                               j.Right.Generator.VerticalDecentration    = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.vert_decentration)));
                               j.Right.Lens.BlankFront                   = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_front)));
                               j.Right.Lens.BlankBack                    = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_back)));
-                              j.Right.Generator.BlockDiameter           = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_diam)));
+                              j.Right.Lens.BlankDiameter                = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_diam)));
                               j.Right.Lens.BlankEdgeThickness           = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_edge_thickness)));
                               j.Right.Lens.MaterialIndex                = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.material_index)));
                               j.Right.Generator.ToolIndex               = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.tool_index)));
@@ -783,7 +786,7 @@ namespace galraVel
                               j.Left.Generator.VerticalDecentration    = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.vert_decentration)));
                               j.Left.Lens.BlankFront                   = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.blank_front)));
                               j.Left.Lens.BlankBack                    = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.blank_back)));
-                              j.Left.Generator.BlockDiameter           = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.blank_diam)));
+                              j.Left.Lens.BlankDiameter                = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.blank_diam)));
                               j.Left.Lens.BlankEdgeThickness           = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.blank_edge_thickness)));
                               j.Left.Lens.MaterialIndex                = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.material_index)));
                               j.Left.Generator.ToolIndex               = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye2.tool_index)));
@@ -883,7 +886,7 @@ namespace galraVel
                               j.Left.Generator.VerticalDecentration    = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.vert_decentration)));
                               j.Left.Lens.BlankFront                   = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_front)));
                               j.Left.Lens.BlankBack                    = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_back)));
-                              j.Left.Generator.BlockDiameter           = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_diam)));
+                              j.Left.Lens.BlankDiameter                = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_diam)));
                               j.Left.Lens.BlankEdgeThickness           = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.blank_edge_thickness)));
                               j.Left.Lens.MaterialIndex                = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.material_index)));
                               j.Left.Generator.ToolIndex               = decimal.Parse(this.FixGeneratorValue(new string(jobInfo.eye1.tool_index)));

@@ -163,9 +163,11 @@ namespace galraVel
                                         j.Left.Tracer.ShapeAngles = CleanShapeString(j.Left.Tracer.ShapeAngles);
 
                                         string newline = "\r\n";
-                                        // A successful reply is always the JOB line, then the
+                                        // A successful reply is always one 0x06, as the device
+                                        // waits for it, then the JOB line, then the
                                         // format-specific lines, then the shape values, and
                                         // finally one 0x04 byte.
+                                        serialPort.Write(new byte[] { ack }, 0, 1);
                                         serialPort.Write("JOB " + j.JobNumber + newline);
 
                                         if (bIsStepTwo)
@@ -271,8 +273,8 @@ namespace galraVel
                                             // 400 points, 400 / (400 / 4) = 400 / 100 = 4, so
                                             // values 0, 4, 8 … 396 go out, 100 lines in all. With
                                             // 7 points, 7 / (7 / 4) = 7 / 1 = 7, so only the first
-                                            // point is sent.
-                                            int pointstoskip = shapepoints.Length / (shapepoints.Length / 4);
+                                            // point is sent, as with 2 or 3 points.
+                                            int pointstoskip = shapepoints.Length / Math.Max(shapepoints.Length / 4, 1);
                                             for (int pointIndex = 0; pointIndex < shapepoints.Length; pointIndex += pointstoskip)
                                             {
                                                 serialPort.Write(shapepoints[pointIndex].ToString("F2") + newline);

@@ -15,6 +15,7 @@ namespace galraVel.Tests {
 						Assert.True(both.JobSuccess, both.JobResponse);
 						Assert.Equal(6.25M, both.Right.Generator.Base);
 						Assert.Equal(180M, both.Left.Prescription.CylinderAxis);
+						Assert.Equal(70M, both.Left.Lens.BlankDiameter);
 						Assert.Equal(GeneratorData.LensProbeMethods.OffCenter, both.Right.Generator.LensProbeMethod);
 						Assert.Equal(GeneratorData.LapProbeMethods.Off, both.Right.Generator.LapProbeMethod);
 						Assert.Equal(GeneratorData.LensProbeMethods.PreCut, both.Left.Generator.LensProbeMethod);
@@ -27,6 +28,7 @@ namespace galraVel.Tests {
 						Job right = StepOneTwoTests.Get(device, type, 16, "102");
 						Assert.True(right.JobSuccess, right.JobResponse);
 						Assert.Equal(oval, right.Right.Generator.CribbingType);
+						Assert.Equal(70M, right.Right.Lens.BlankDiameter);
 						Assert.Equal(GeneratorData.LensProbeMethods.Default, right.Left.Generator.LensProbeMethod);
 
 						Assert.False(StepOneTwoTests.Get(device, type, 16, "999").JobSuccess);

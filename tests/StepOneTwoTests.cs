@@ -38,7 +38,10 @@ namespace galraVel.Tests {
 			}
 			both.Left.Lens.BlankFront = 5.5M;
 			both.Left.Prescription.CylinderAxis = 180;
-			return new Dictionary<string, Job> { { "101", both }, { "102", right } };
+			var few = new Job { JobNumber = "103", JobSide = Job.JobSides.Right, JobSuccess = true };
+			few.Right.Lens.BlankDiameter = 70;
+			few.Right.Tracer.Shape = "20\r\n21";
+			return new Dictionary<string, Job> { { "101", both }, { "102", right }, { "103", few } };
 		}
 
 		internal static galraVel Host(ComCfg.DeviceTypes type, int port, List<string> asked, List<Job> passed = null) {
@@ -95,10 +98,16 @@ namespace galraVel.Tests {
 					Assert.Equal(0M, right.Left.Lens.BlankFront);
 					Assert.Equal("", right.Left.Tracer.Shape);
 
+					// A shape of two points goes out as its first point.
+					Job few = Get(device, ComCfg.DeviceTypes.StepOne, 12, "103");
+					Assert.True(few.JobSuccess, few.JobResponse);
+					Assert.Equal(new[] { 20.0 }, galraVel.ShapeToDouble(few.Right.Tracer.Shape));
+
 					Job unknown = Get(device, ComCfg.DeviceTypes.StepOne, 12, "999");
 					Assert.False(unknown.JobSuccess);
-					Assert.Equal(new[] { "101", "102", "999" }, asked);
-					Assert.Equal("BL1\r\n00101\r\nBL1\r\n102\r\nBL1\r\n999\r\n", File.ReadAllText("GalraVelDebugData.In"));
+					Assert.Equal("Job not found.", unknown.JobResponse);
+					Assert.Equal(new[] { "101", "102", "103", "999" }, asked);
+					Assert.Equal("BL1\r\n00101\r\nBL1\r\n102\r\nBL1\r\n103\r\nBL1\r\n999\r\n", File.ReadAllText("GalraVelDebugData.In"));
 				}
 				finally {
 					host.HostStop();
@@ -125,7 +134,8 @@ namespace galraVel.Tests {
 					Assert.Equal(31.5M, both.Left.Prescription.FarInterpupillaryDistance);
 					Assert.Equal(100, galraVel.ShapeToDouble(both.Right.Tracer.Shape).Length);
 					Assert.Equal(both.Right.Tracer.Shape, both.Left.Tracer.Shape);
-					Assert.Equal(new[] { "101" }, asked);
+					Assert.Equal("Job not found.", Get(device, ComCfg.DeviceTypes.StepTwo, 14, "999").JobResponse);
+					Assert.Equal(new[] { "101", "999" }, asked);
 				}
 				finally {
 					host.HostStop();
