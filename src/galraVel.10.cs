@@ -962,8 +962,9 @@ namespace galraVel
 
                   bool retry = false;
                   // A second pass happens only after the job request answers with a STATUS
-                  // starting with 5. That pass runs INI again, and if INI fails, noDeviceID stays
-                  // true, no request is sent, and the loop ends.
+                  // starting with 5, and only once. That pass runs INI again, and if INI fails,
+                  // noDeviceID stays true, no request is sent, and the loop ends.
+                  bool reinited = false;
                   do
                   {
                      retry = false;
@@ -1111,10 +1112,11 @@ namespace galraVel
                                  {
                                     // A STATUS whose first character is 5 means a new device ID is
                                     // needed, so the ID is cleared and the whole INI-then-request
-                                    // sequence runs again. Any other STATUS is logged and
-                                    // JobSuccess stays false.
-                                    if(line.datastring.Length > 0 && line.datastring[0] == '5')
+                                    // sequence runs again, once. Any other STATUS, or a second 5,
+                                    // is logged and JobSuccess stays false.
+                                    if(line.datastring.Length > 0 && line.datastring[0] == '5' && !reinited)
                                     {
+                                       reinited = true;
                                        noDeviceID = true;
                                        retry = true;
                                        break;

@@ -514,6 +514,9 @@ public partial class galraVel
                         else
 							doinit = false;
 
+						// A STATUS starting with 5 runs INI and the request once more; a second
+						// one stands as the answer.
+						bool reinited = false;
 						while (true)
 						{
 							string itxt;
@@ -629,8 +632,9 @@ public partial class galraVel
                                                     OMALine l = (OMALine)ipackets[q];
                                                     if (l.label == "STATUS")
                                                     {
-                                                        if (l.datastring.Length > 0 && (l.datastring[0] == '5'))
+                                                        if (l.datastring.Length > 0 && (l.datastring[0] == '5') && !reinited)
                                                         {
+                                                            reinited = true;
                                                             doinit = true;
                                                             resend = true;
                                                             break;
@@ -652,8 +656,9 @@ public partial class galraVel
 											OMALine l = (OMALine)ipackets[q];
 											if (l.label == "STATUS")
 											{
-												if (l.datastring.Length > 0 && (l.datastring[0] == '5'))
+												if (l.datastring.Length > 0 && (l.datastring[0] == '5') && !reinited)
 												{
+													reinited = true;
 													doinit = true;
 													resend = true;
 													break;

@@ -40,9 +40,11 @@ namespace galraVel
                         // The first line with any other label ends the block without being
                         // consumed, because i only moves on a match. The outer loop then reads
                         // that line again, so a following header or plain line is still handled.
+                        // A header on the last line has no line after it: omal stays the header,
+                        // which no label below matches, and the block ends empty.
                         do
                         {
-                            omal = (OMALine)omat[i];
+                            omal = i < omat.Count ? (OMALine)omat[i] : omal;
                             if (omal.label == "R")
                             {
                                 shaper.Add(omal);
@@ -122,7 +124,7 @@ namespace galraVel
                         i++;
                         do
                         {
-                            omal = (OMALine)omat[i];
+                            omal = i < omat.Count ? (OMALine)omat[i] : omal;
                             if (omal.label == "Z")
                             {
                                 zdata.Add(omal);
@@ -171,7 +173,7 @@ namespace galraVel
                         // Only R lines belong to a crib block, so an A line ends it.
                         do
                         {
-                            omal = (OMALine)omat[i];
+                            omal = i < omat.Count ? (OMALine)omat[i] : omal;
                             if (omal.label == "R")
                             {
                                 cdata.Add(omal);
@@ -207,7 +209,7 @@ namespace galraVel
                         // T lines are collected along with R and A lines and keep the block open.
                         do
                         {
-                            omal = (OMALine)omat[i];
+                            omal = i < omat.Count ? (OMALine)omat[i] : omal;
                             if (omal.label == "R")
                             {
                                 strd.Add(omal);
@@ -229,10 +231,10 @@ namespace galraVel
                         {
                             if (ss[3] == "R")
                             {
-                                // Both properties are filled from the same R lines, each through
-                                // its own OMAGetShape call.
+                                // The R lines fill SurfaceThick and the T lines SurfaceThickness,
+                                // as FillOMADownload writes them.
                                 j.Right.Tracer.SurfaceThick = OMAGetShape(strd, ss[0], int.Parse(ss[1]));
-                                j.Right.Tracer.SurfaceThickness = OMAGetShape(strd, ss[0], int.Parse(ss[1]));
+                                j.Right.Tracer.SurfaceThickness = OMAGetShape(strt, ss[0], int.Parse(ss[1]));
                                 if (stra.Count > 0)
                                 {
                                     j.Right.Tracer.SurfaceThickAngles = OMAGetShape(stra, ss[0], int.Parse(ss[1]));
@@ -241,7 +243,7 @@ namespace galraVel
                             else if (ss[3] == "L")
                             {
                                 j.Left.Tracer.SurfaceThick = OMAGetShape(strd, ss[0], int.Parse(ss[1]));
-                                j.Left.Tracer.SurfaceThickness = OMAGetShape(strd, ss[0], int.Parse(ss[1]));
+                                j.Left.Tracer.SurfaceThickness = OMAGetShape(strt, ss[0], int.Parse(ss[1]));
                                 if (stra.Count > 0)
                                 {
                                     j.Left.Tracer.SurfaceThickAngles = OMAGetShape(stra, ss[0], int.Parse(ss[1]));
@@ -269,7 +271,7 @@ namespace galraVel
                         // can match.
                         do
                         {
-                            omal = (OMALine)omat[i];
+                            omal = i < omat.Count ? (OMALine)omat[i] : omal;
                             if (omal.label == "ZZ")
                             {
                                 surz.Add(omal);

@@ -1450,7 +1450,7 @@ namespace galraVel
                     {
                         // The timestamp is local time from DateTime.Now, written as 14 digits
                         // inside quotes.
-                        SB.Append(omaField + "=\"" + System.DateTime.Now.ToString("yyyyMMddhhmmss") + "\"" + CRLF);
+                        SB.Append(omaField + "=\"" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + "\"" + CRLF);
                     }
                     else if (omaField == "TINT")
                     {

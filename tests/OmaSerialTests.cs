@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Xunit;
 
@@ -100,6 +102,43 @@ namespace galraVel.Tests {
 			}
 		}
 
+		[Fact]
+		public void OmaDeviceInitsOnceMoreWhenTheHostAsksForIt() {
+			using (new NullModem(27, 28)) {
+				galraVel device = Trial.Create();
+				Job j = OmaJob("101", "EDG", "DBL", 27);
+				device.DeviceStart(j);
+				using (var host = new PortEnd(28)) {
+					// A host that answers every job request STATUS=5, however often the device inits.
+					int inits = 0;
+					new Thread(() => {
+						try {
+							for (string p; (p = host.Next("\u001d")) != null; ) {
+								string ans = p.Contains("REQ=INI") ? "ANS=INI\r\nSTATUS=0\r\n" : p.Contains("ANS=INI") ? "ANS=INI\r\nSTATUS=0\r\nDEF=EDG;1\r\n" : "ANS=1\r\nSTATUS=5;\"Need initialization\"\r\n";
+								inits += p.Contains("REQ=INI") ? 1 : 0;
+								host.Write(System.Text.Encoding.ASCII.GetBytes("\u0006\u001c" + ans + "\u001e\u001d"));
+							}
+						}
+						catch (Exception) {
+						}
+					}) { IsBackground = true }.Start();
+					try {
+						foreach (Func<Job, Job> exchange in new Func<Job, Job>[] { device.DeviceGet, device.DeviceSend }) {
+							j.OMA.OMADeviceID = "";
+							Task<Job> t = Task.Run(() => exchange(j));
+							Assert.True(t.Wait(60000), "still asking");
+							Assert.False(t.Result.JobSuccess);
+							Assert.Contains("STATUS=5", t.Result.JobResponse);
+						}
+						Assert.Equal(4, inits);
+					}
+					finally {
+						device.DeviceStop();
+					}
+				}
+			}
+		}
+
 		/// <summary>
 		/// Sends one packet as a device does, framed 0x1C ... 0x1E 0x1D, and returns the host's
 		/// acknowledgement and answer, acknowledging the answer in turn.
@@ -150,6 +189,12 @@ namespace galraVel.Tests {
 						// The job goes through XmlSerializer and back; the packet text ends before the RS.
 						Job back = (Job)new XmlSerializer(typeof(Job)).Deserialize(new StringReader(JobXmlTests.Xml(j)));
 						Assert.EndsWith("ZZ=1.3;1.4", back.OMA.OMAOriginalData);
+
+						// T lines are the thickness; a header may be an upload's last line.
+						foreach (string last in new[] { "TRCFMT", "ZFMT", "CRIBFMT", "STHKFMT", "SURFMT" }) {
+							Assert.Contains("STATUS=0", Ask(tracer, "ANS=2\r\nJOB=301\r\nSTHKFMT=1;2;E;R;F\r\nR=100;110\r\nT=50;60\r\n" + last + "=1;4;E;L;F\r\n"));
+							Assert.Equal(new[] { 0.5, 0.6 }, galraVel.ShapeToDouble(TraceTests.Next(got).Right.Tracer.SurfaceThickness));
+						}
 					}
 				}
 				finally {
