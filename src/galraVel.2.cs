@@ -143,11 +143,13 @@ namespace galraVel
                             default:
 
                                 // With no handler attached, the request gets no reply at all.
-                                if (hostEventHandler != null)
+                                // It is read once, as another thread may remove the last one.
+                                OnHostEventNeedHandler handler = hostEventHandler;
+                                if (handler != null)
                                 {
                                     // FixJobNum keeps only the digits and drops leading zeros, so
                                     // "J00123" is looked up as "123".
-                                    Job j = hostEventHandler(this, new OnHostEventArgs(FixJobNum(sb.ToString())));
+                                    Job j = handler(this, new OnHostEventArgs(FixJobNum(sb.ToString())));
 
                                     // A job that fails gets only a single 0x15 byte, with no JOB
                                     // line and no EOT.

@@ -188,9 +188,11 @@ namespace galraVel
 					h =(Lensmaker_JobPacket) RawDeserialize(this.currentlensmakerpacket, typeof(Lensmaker_JobPacket));
 
 					// With no handler attached, a packet is parsed but gets no reply of any kind.
-					if (hostEventHandler != null)
+					// It is read once, as another thread may remove the last one.
+					OnHostEventNeedHandler handler = hostEventHandler;
+					if (handler != null)
 					{
-						Job j = hostEventHandler(this,new OnHostEventArgs(FixJobNum(new String(h.job))));
+						Job j = handler(this,new OnHostEventArgs(FixJobNum(new String(h.job))));
 						// Only a successful lookup gets the job reply. Any other result gets the
 						// one-byte NAK.
 						if (j.JobSuccess)

@@ -361,7 +361,9 @@ namespace galraVel
                                                     if (fjobid.Length > 0)
                                                     {
                                                         WriteLog("Requesting job " + fjobid);
-                                                        if (hostEventHandler != null)
+                                                        // Read once, as another thread may remove the last handler.
+                                                        OnHostEventNeedHandler handler = hostEventHandler;
+                                                        if (handler != null)
                                                         {
                                                             Job j = new Job();
                                                             j.JobNumber = fjobid;
@@ -403,7 +405,7 @@ namespace galraVel
                                                                 j.OMA.OMADrlFormat = DrillFormats[dev].ToString();
                                                             else
                                                                 j.OMA.OMADrlFormat = fdrlfmt;
-                                                            j = hostEventHandler(this, new OnHostEventArgs(fjobid, j));
+                                                            j = handler(this, new OnHostEventArgs(fjobid, j));
                                                             string sides = "B";
                                                             if (j.JobSide == Job.JobSides.Left)
                                                                 sides = "L";

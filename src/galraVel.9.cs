@@ -272,12 +272,14 @@ namespace galraVel
 
         private void GotJob(Job j)
         {
-            // With no subscribers, no event args are built and the job is dropped.
-            if (gotJobHandler != null)
+            // With no subscribers, no event args are built and the job is dropped. The handler is
+            // read once, as another thread may remove the last one meanwhile.
+            OnHostEventGotHandler handler = gotJobHandler;
+            if (handler != null)
             {
                 OnHostEventArgs e = new OnHostEventArgs(j.JobNumber);
                 e.j = j;
-                gotJobHandler(this, e);
+                handler(this, e);
             }  
         }
 
