@@ -318,10 +318,9 @@ namespace galraVel
 			}
 
 			private omapacketgotresponses HostOMAWaitForAck(int Channel, int milliseconds) {
+				// Slot Channel+1 maps the serial channel -1 to index 0. SendPacketThread resets
+				// it before the packet goes out.
 				omapacketgotresponses resp=omapacketgotresponses.TimeOut;
-				// Slot Channel+1 maps the serial channel -1 to index 0. It is reset before the
-				// wait so a reply left from an earlier packet is not read as this one's ack.
-				HostGotResponse[Channel+1]=resp;
 
 				DateTime exit=DateTime.Now.AddMilliseconds(milliseconds);
 				while (DateTime.Now<exit && resp==omapacketgotresponses.TimeOut) {
@@ -369,6 +368,9 @@ namespace galraVel
 			}
 
 			private void SendPacketThread(int Channel, string ins) {
+				// Reset before the write, so a reply left from an earlier packet is not read as
+				// this one's ack, and an ack that comes back at once is kept.
+				HostGotResponse[Channel+1]=omapacketgotresponses.TimeOut;
 				PortWrite(Channel,OMAMakePacket(ins));
 
 				//Wait for an ACK

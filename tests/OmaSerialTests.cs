@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Xunit;
 
@@ -125,10 +124,12 @@ namespace galraVel.Tests {
 					try {
 						foreach (Func<Job, Job> exchange in new Func<Job, Job>[] { device.DeviceGet, device.DeviceSend }) {
 							j.OMA.OMADeviceID = "";
-							Task<Job> t = Task.Run(() => exchange(j));
-							Assert.True(t.Wait(60000), "still asking");
-							Assert.False(t.Result.JobSuccess);
-							Assert.Contains("STATUS=5", t.Result.JobResponse);
+							Job answer = null;
+							var t = new Thread(() => answer = exchange(j)) { IsBackground = true };
+							t.Start();
+							Assert.True(t.Join(60000), "still asking");
+							Assert.False(answer.JobSuccess);
+							Assert.Contains("STATUS=5", answer.JobResponse);
 						}
 						Assert.Equal(4, inits);
 					}
@@ -156,6 +157,9 @@ namespace galraVel.Tests {
 			using (new NullModem(23, 24)) {
 				galraVel host = Trial.Create();
 				host.OnHostGotJob += (s, e) => got.Add(e.j);
+				// A line has one ack slot: an answer whose ack comes in with the next packet waits
+				// out this timeout, busy, and a short one keeps that from running on past the test.
+				host.OMAWaitForAckTimeout = 500;
 				host.HostStart(new ComCfg { DeviceType = ComCfg.DeviceTypes.OMA, Port = "23" });
 				try {
 					using (var tracer = new PortEnd(24)) {
