@@ -112,9 +112,16 @@ namespace galraVel.Tests {
 					int inits = 0;
 					new Thread(() => {
 						try {
-							for (string p; (p = host.Next("\u001d")) != null; ) {
-								string ans = p.Contains("REQ=INI") ? "ANS=INI\r\nSTATUS=0\r\n" : p.Contains("ANS=INI") ? "ANS=INI\r\nSTATUS=0\r\nDEF=EDG;1\r\n" : "ANS=1\r\nSTATUS=5;\"Need initialization\"\r\n";
-								inits += p.Contains("REQ=INI") ? 1 : 0;
+							// Next throws once the device has stopped asking, which ends the loop.
+							while (true) {
+								string p = host.Next("\u001d");
+								string ans = "ANS=1\r\nSTATUS=5;\"Need initialization\"\r\n";
+								if (p.Contains("REQ=INI")) {
+									inits++;
+									ans = "ANS=INI\r\nSTATUS=0\r\n";
+								}
+								else if (p.Contains("ANS=INI"))
+									ans = "ANS=INI\r\nSTATUS=0\r\nDEF=EDG;1\r\n";
 								host.Write(System.Text.Encoding.ASCII.GetBytes("\u0006\u001c" + ans + "\u001e\u001d"));
 							}
 						}
