@@ -33,7 +33,7 @@ namespace galraVel
                   const char DC2 = (char) 18;
                   const char ACK = (char) 6;
                   const char NAK = (char) 21;
-                  const char BS = (char) 9;
+                  const char TAB = (char) 9;
 
                   this.serialPort.WriteLine("BL1");
 
@@ -74,7 +74,7 @@ namespace galraVel
                            // endings all vanish. After Trim, one newline is added at each end so
                            // the first and last records are bounded like the rest. For example,
                            // ACK + "X" + EOT becomes "\nX\n".
-                           s = "\n" + s.Replace(BS,' ').Replace(ACK,'\r').Replace(NAK,'\r').Replace(EOT,'\r').Replace(DC2,'\r').Replace("\r","").Trim() + "\n";
+                           s = "\n" + s.Replace(TAB,' ').Replace(ACK,'\r').Replace(NAK,'\r').Replace(EOT,'\r').Replace(DC2,'\r').Replace("\r","").Trim() + "\n";
 
                            // get shared job information
                            j.JobNumber  =  this.GetStepOneData(s,"JOB",j.JobNumber);
@@ -262,7 +262,7 @@ namespace galraVel
                   const char DC2 = (char) 18;
                   const char ACK = (char) 6;
                   const char NAK = (char) 21;
-                  const char BS = (char) 9;
+                  const char TAB = (char) 9;
 
                   this.serialPort.WriteLine("BL2");
 
@@ -291,7 +291,7 @@ namespace galraVel
                         }
                         else
                         {
-                           s = "\n" + s.Replace(BS,' ').Replace(ACK,'\r').Replace(NAK,'\r').Replace(EOT,'\r').Replace(DC2,'\r').Replace("\r","").Trim() + "\n";
+                           s = "\n" + s.Replace(TAB,' ').Replace(ACK,'\r').Replace(NAK,'\r').Replace(EOT,'\r').Replace(DC2,'\r').Replace("\r","").Trim() + "\n";
 
                            // get shared job information
                            j.JobNumber = this.GetStepOneData(s,"JOB",j.JobNumber);
@@ -529,12 +529,11 @@ namespace galraVel
                   byte LMETX = 3;
                   // Every byte of the request is first filled with 22, so any packet field not set
                   // below goes out as that filler rather than zero.
-                  byte voidChar = (byte)22;
+                  byte voidChar = 22;
 
-                  Lensmaker_JobPacket jobPacket_Empty = new Lensmaker_JobPacket();
                   // The buffer is exactly the marshalled size of Lensmaker_JobPacket, so
                   // deserialising it gives a packet whose fields all start as filler.
-                  byte[] buff = new byte[System.Runtime.InteropServices.Marshal.SizeOf(jobPacket_Empty.GetType())];
+                  byte[] buff = new byte[System.Runtime.InteropServices.Marshal.SizeOf(typeof(Lensmaker_JobPacket))];
                   for(int i = 0; i < buff.Length; i++)
                   {
                      buff[i] = voidChar;
@@ -567,14 +566,13 @@ namespace galraVel
 
                   // init values
                   int numRead = -1;
-                  // This is the end time for the read loop, despite its name.
-                  DateTime lastChecked = DateTime.Now.AddSeconds(10);
+                  DateTime endTime = DateTime.Now.AddSeconds(10);
                   // ReadChar decodes through the port's Encoding before the value is narrowed to a
                   // byte. Each read blocks up to the port's ReadTimeout, so the 10 second deadline
                   // is only checked between characters, and a read timeout throws into the catch
                   // below.
                   byte tmpBuffer_read = (byte) this.serialPort.ReadChar();
-                  while(tmpBuffer_read != LMETX && DateTime.Now < lastChecked)
+                  while(tmpBuffer_read != LMETX && DateTime.Now < endTime)
                   {
                      // Bytes before the first STX are dropped. A later STX restarts the frame at
                      // index 0, so only the last STX..ETX frame is kept.
@@ -603,8 +601,7 @@ namespace galraVel
                      buffer_read[numRead] = tmpBuffer_read;
 
                      // Deserialize response from job packet
-                     Lensmaker_Response jobInfo_Empty = new Lensmaker_Response();
-                     Lensmaker_Response jobInfo = jobInfo_Empty;
+                     Lensmaker_Response jobInfo = new Lensmaker_Response();
 
                      // numRead counts the bytes from STX up to but not including ETX.
                      // RawDeserialize reads the whole 2048-byte buffer, and bytes past the frame
@@ -1148,11 +1145,11 @@ namespace galraVel
             // parsing, and index errors from the LensMaker buffer. The message and stack trace are
             // joined by CRLF.
             j.JobSuccess = false;
-            j.JobResponse = e.Message.ToString();
+            j.JobResponse = e.Message;
 
             if(e.StackTrace != null)
             {
-               j.JobResponse = j.JobResponse + "\r\n" + e.StackTrace.ToString();
+               j.JobResponse = j.JobResponse + "\r\n" + e.StackTrace;
             }
          }
 

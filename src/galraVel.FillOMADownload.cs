@@ -1623,11 +1623,10 @@ namespace galraVel
                     j.OMA.OMATracerFormat += ";F";
                     tracerFormat = j.OMA.OMATracerFormat.Split(';');
                 }
-                int metricRatio = 0;
                 // Field 1 of the format is parsed as an integer with the current culture and used
-                // as the ratio for ShapeConvert on both sides, for radii and angles alike. A
+                // as the point count for ShapeConvert on both sides, for radii and angles alike. A
                 // non-integer value throws FormatException and ends the whole download.
-                metricRatio = int.Parse(tracerFormat[1]);
+                int pointCount = int.Parse(tracerFormat[1]);
                 // Only "B", "R" and "L" in field 3 are handled. Any other value writes no tracing
                 // data at all.
                 if (tracerFormat[3] == "B")
@@ -1671,8 +1670,8 @@ namespace galraVel
                             }
                         }
                         // The curve change runs on the values before ShapeConvert, so it sees them
-                        // before metricRatio is applied.
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        // before they are resampled to pointCount points.
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             // Each converted value is multiplied by 100 and rounded to a whole
@@ -1695,7 +1694,7 @@ namespace galraVel
                         if (j.Right.Tracer.ShapeAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Right.Tracer.ShapeAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -1738,7 +1737,7 @@ namespace galraVel
                                 InDoubles = Shape_FrameLensCurve_Mod(InDoubles, j.Left.Edger.FrameCurve, j.Left.Lens.BlankFront);
                             }
                         }
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -1755,7 +1754,7 @@ namespace galraVel
                         if (j.Left.Tracer.ShapeAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Left.Tracer.ShapeAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -1806,7 +1805,7 @@ namespace galraVel
                                 InDoubles = Shape_FrameLensCurve_Mod(InDoubles, j.Right.Edger.FrameCurve, j.Right.Lens.BlankFront);
                             }
                         }
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -1823,7 +1822,7 @@ namespace galraVel
                         if (j.Right.Tracer.ShapeAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Right.Tracer.ShapeAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -1869,7 +1868,7 @@ namespace galraVel
                                 InDoubles = Shape_FrameLensCurve_Mod(InDoubles, j.Left.Edger.FrameCurve, j.Left.Lens.BlankFront);
                             }
                         }
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -1888,7 +1887,7 @@ namespace galraVel
                             // The angle list is flipped the same way as the radii, so the A=
                             // values stay paired with the mirrored R= values.
                             InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Left.Tracer.ShapeAngles));
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -1937,7 +1936,7 @@ namespace galraVel
                                 InDoubles = Shape_FrameLensCurve_Mod(InDoubles, j.Left.Edger.FrameCurve, j.Left.Lens.BlankFront);
                             }
                         }
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -1954,7 +1953,7 @@ namespace galraVel
                         if (j.Left.Tracer.ShapeAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Left.Tracer.ShapeAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -1999,7 +1998,7 @@ namespace galraVel
                                 InDoubles = Shape_FrameLensCurve_Mod(InDoubles, j.Right.Edger.FrameCurve, j.Right.Lens.BlankFront);
                             }
                         }
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2016,7 +2015,7 @@ namespace galraVel
                         if (j.Right.Tracer.ShapeAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Right.Tracer.ShapeAngles));
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2044,8 +2043,7 @@ namespace galraVel
                     j.OMA.OMAZDataFormat += ";F";
                     zdataFormat = j.OMA.OMAZDataFormat.Split(';');
                 }
-                int metricRatio = 0;
-                metricRatio = int.Parse(zdataFormat[1]);
+                int pointCount = int.Parse(zdataFormat[1]);
                 // Z data follows the same B, R and L rules as the tracing shapes, with ZFMT, Z=
                 // and ZA= tags, and never gets the frame-lens-curve change.
                 if (zdataFormat[3] == "B")
@@ -2066,7 +2064,7 @@ namespace galraVel
                         }
                         SB.Append("ZFMT=" + RebuildTracerFormat(zdataFormat, "R") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Right.Tracer.ZData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2083,7 +2081,7 @@ namespace galraVel
                         if (j.Right.Tracer.ZDataAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Right.Tracer.ZDataAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2115,7 +2113,7 @@ namespace galraVel
                         }
                         SB.Append("ZFMT=" + RebuildTracerFormat(zdataFormat, "L") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Left.Tracer.ZData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2132,7 +2130,7 @@ namespace galraVel
                         if (j.Left.Tracer.ZDataAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Left.Tracer.ZDataAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2167,7 +2165,7 @@ namespace galraVel
                         }
                         SB.Append("ZFMT=" + RebuildTracerFormat(zdataFormat, "R") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Right.Tracer.ZData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2184,7 +2182,7 @@ namespace galraVel
                         if (j.Right.Tracer.ZDataAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Right.Tracer.ZDataAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2218,7 +2216,7 @@ namespace galraVel
                         // The left Z data and its angles are flipped before being sent under R, as
                         // with the tracing shapes.
                         double[] InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Left.Tracer.ZData));
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2235,7 +2233,7 @@ namespace galraVel
                         if (j.Left.Tracer.ZDataAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Left.Tracer.ZDataAngles));
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2270,7 +2268,7 @@ namespace galraVel
                         }
                         SB.Append("ZFMT=" + RebuildTracerFormat(zdataFormat, "L") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Left.Tracer.ZData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2287,7 +2285,7 @@ namespace galraVel
                         if (j.Left.Tracer.ZDataAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(j.Left.Tracer.ZDataAngles);
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2320,7 +2318,7 @@ namespace galraVel
                         SB.Append("ZFMT=" + RebuildTracerFormat(zdataFormat, "L") + CRLF);
                         // The right Z data is flipped before being sent under L.
                         double[] InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Right.Tracer.ZData));
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2337,7 +2335,7 @@ namespace galraVel
                         if (j.Right.Tracer.ZDataAngles.Length > 0)
                         {
                             InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Right.Tracer.ZDataAngles));
-                            InDoubles = ShapeConvert(InDoubles, metricRatio);
+                            InDoubles = ShapeConvert(InDoubles, pointCount);
                             for (int i = 0; (i < InDoubles.Length); i++)
                             {
                                 double Temp = InDoubles[i] * 100;
@@ -2368,8 +2366,7 @@ namespace galraVel
                     j.OMA.OMACribFormat = j.OMA.OMACribFormat.Remove(j.OMA.OMACribFormat.LastIndexOf(';'));
                     cribFormat = j.OMA.OMACribFormat.Split(';');
                 }
-                int metricRatio = 0;
-                metricRatio = int.Parse(cribFormat[1]);
+                int pointCount = int.Parse(cribFormat[1]);
                 if (cribFormat[3] == "B")
                 {
                     // Crib data sends only radii: there is no angle list, no source letter and no
@@ -2378,7 +2375,7 @@ namespace galraVel
                     {
                         SB.Append("CRIBFMT=" + RebuildTracerFormat(cribFormat, "R") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Right.Tracer.CribData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2397,7 +2394,7 @@ namespace galraVel
                     {
                         SB.Append("CRIBFMT=" + RebuildTracerFormat(cribFormat, "L") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Left.Tracer.CribData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2419,7 +2416,7 @@ namespace galraVel
                     {
                         SB.Append("CRIBFMT=" + RebuildTracerFormat(cribFormat, "R") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Right.Tracer.CribData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2440,7 +2437,7 @@ namespace galraVel
                         // right side gives nothing, as with the tracing shapes.
                         SB.Append("CRIBFMT=" + RebuildTracerFormat(cribFormat, "R") + CRLF);
                         double[] InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Left.Tracer.CribData));
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2462,7 +2459,7 @@ namespace galraVel
                     {
                         SB.Append("CRIBFMT=" + RebuildTracerFormat(cribFormat, "L") + CRLF);
                         double[] InDoubles = ShapeToDouble(j.Left.Tracer.CribData);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2483,7 +2480,7 @@ namespace galraVel
                         // In "L" mode the right crib data is flipped and sent under L when the
                         // left side gives nothing.
                         double[] InDoubles = ShapeToDouble(ShapeFlipSideLeft(j.Right.Tracer.CribData));
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2511,8 +2508,8 @@ namespace galraVel
                     j.OMA.OMASupportSurfaceThickFormats = j.OMA.OMASupportSurfaceThickFormats.Remove(j.OMA.OMASupportSurfaceThickFormats.LastIndexOf(';'));
                     thicknessFormat = j.OMA.OMASupportSurfaceThickFormats.Split(';');
                 }
-                int metricRatio = 0;
-                metricRatio = int.Parse(thicknessFormat[1]);
+                int pointCount = 0;
+                pointCount = int.Parse(thicknessFormat[1]);
                 // Thickness data ignores the B, R and L mode. Each side is sent when the job side
                 // allows it and its SurfaceThick list is non-empty, right first, and neither side
                 // is flipped.
@@ -2520,7 +2517,7 @@ namespace galraVel
                 {
                     SB.Append("STHKFMT=" + RebuildTracerFormat(thicknessFormat, "R") + CRLF);
                     double[] InDoubles = ShapeToDouble(j.Right.Tracer.SurfaceThick);
-                    InDoubles = ShapeConvert(InDoubles, metricRatio);
+                    InDoubles = ShapeConvert(InDoubles, pointCount);
                     for (int i = 0; (i < InDoubles.Length); i++)
                     {
                         double Temp = InDoubles[i] * 100;
@@ -2536,10 +2533,10 @@ namespace galraVel
                     SB.Append(CRLF);
                     if (j.Right.Tracer.SurfaceThickAngles.Length > 0)
                     {
-                        // Angles are scaled through ShapeConvert with the same metricRatio as the
+                        // Angles are scaled through ShapeConvert with the same pointCount as the
                         // radii, then multiplied by 100.
                         InDoubles = ShapeToDouble(j.Right.Tracer.SurfaceThickAngles);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2558,7 +2555,7 @@ namespace galraVel
                     // SurfaceThick, which only gates this block. It is written even if the
                     // optional A= angle list was skipped.
                     InDoubles = ShapeToDouble(j.Right.Tracer.SurfaceThickness);
-                    InDoubles = ShapeConvert(InDoubles, metricRatio);
+                    InDoubles = ShapeConvert(InDoubles, pointCount);
                     for (int i = 0; (i < InDoubles.Length); i++)
                     {
                         double Temp = InDoubles[i] * 100;
@@ -2577,7 +2574,7 @@ namespace galraVel
                 {
                     SB.Append("STHKFMT=" + RebuildTracerFormat(thicknessFormat, "L") + CRLF);
                     double[] InDoubles = ShapeToDouble(j.Left.Tracer.SurfaceThick);
-                    InDoubles = ShapeConvert(InDoubles, metricRatio);
+                    InDoubles = ShapeConvert(InDoubles, pointCount);
                     for (int i = 0; (i < InDoubles.Length); i++)
                     {
                         double Temp = InDoubles[i] * 100;
@@ -2594,7 +2591,7 @@ namespace galraVel
                     if (j.Left.Tracer.SurfaceThickAngles.Length > 0)
                     {
                         InDoubles = ShapeToDouble(j.Left.Tracer.SurfaceThickAngles);
-                        InDoubles = ShapeConvert(InDoubles, metricRatio);
+                        InDoubles = ShapeConvert(InDoubles, pointCount);
                         for (int i = 0; (i < InDoubles.Length); i++)
                         {
                             double Temp = InDoubles[i] * 100;
@@ -2610,7 +2607,7 @@ namespace galraVel
                         SB.Append(CRLF);
                     }
                     InDoubles = ShapeToDouble(j.Left.Tracer.SurfaceThickness);
-                    InDoubles = ShapeConvert(InDoubles, metricRatio);
+                    InDoubles = ShapeConvert(InDoubles, pointCount);
                     for (int i = 0; (i < InDoubles.Length); i++)
                     {
                         double Temp = InDoubles[i] * 100;

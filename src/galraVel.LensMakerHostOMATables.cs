@@ -20,16 +20,15 @@ namespace galraVel
 			byte etx = 0x03; //etx
 			byte blank = 0x16; //PA character in most fields
 
-			Lensmaker_Response lm = new Lensmaker_Response();
 			// The buffer must be the marshalled size of the struct so that deserializing it fills
 			// every field, framing bytes included.
-			byte[] b = new byte[Marshal.SizeOf(lm.GetType())];
+			byte[] b = new byte[Marshal.SizeOf(typeof(Lensmaker_Response))];
 			for (int i=0; i<b.Length; i++)
 			{
 				b[i] = blank;
 			}
 			// stx and etx are set after the fill, since the fill overwrote them too.
-			lm = (Lensmaker_Response)RawDeserialize(b, typeof(Lensmaker_Response));
+			Lensmaker_Response lm = (Lensmaker_Response)RawDeserialize(b, typeof(Lensmaker_Response));
 			lm.stx = stx;
 			lm.etx = etx;
 
@@ -184,12 +183,11 @@ namespace galraVel
 						continue;
 					}
 					this.currentlensmakerpacket[this.currentlensmakerpacketpos++] = inbuf[i];
-					Lensmaker_JobPacket h = new Lensmaker_JobPacket();
-					h =(Lensmaker_JobPacket) RawDeserialize(this.currentlensmakerpacket, typeof(Lensmaker_JobPacket));
+					Lensmaker_JobPacket h = (Lensmaker_JobPacket)RawDeserialize(this.currentlensmakerpacket, typeof(Lensmaker_JobPacket));
 
 					// With no handler attached, a packet is parsed but gets no reply of any kind.
 					// It is read once, as another thread may remove the last one.
-					OnHostEventNeedHandler handler = hostEventHandler;
+					OnHostEventNeedHandler handler = needJobHandler;
 					if (handler != null)
 					{
 						Job j = handler(this,new OnHostEventArgs(FixJobNum(new String(h.job))));
@@ -350,12 +348,9 @@ namespace galraVel
 		/// </summary>
 		private void OMAAddBuffers()
 		{
-			omapacketgotresponses opgr = omapacketgotresponses.TimeOut; //not necessarily time out, but its not ack or nack.
-			HostGotResponse.Add(opgr);
-			int position = 0;
-			HostPacketPos.Add(position);
-			byte[] barr = new byte[20000];
-			HostPacket.Add(barr);
+			HostGotResponse.Add(omapacketgotresponses.TimeOut); //not necessarily time out, but its not ack or nack.
+			HostPacketPos.Add(0);
+			HostPacket.Add(new byte[20000]);
 		}
 
 		/// <summary>

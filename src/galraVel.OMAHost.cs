@@ -16,7 +16,7 @@ namespace galraVel
             byte OMA_HOST_END = 29;
             byte OMA_ACK = 6;
             byte OMA_NAK = 21;
-            byte OMA_CAN = 30;
+            byte OMA_RS = 30;
             int ipos;
             byte[] tbuffer;
             for (int i = 0; i < buffer.Length; i++)
@@ -43,7 +43,7 @@ namespace galraVel
                         for (int i1 = (ipos / 2); i1 < ipos; i1++)
                         {
                             // The closing GS is not stored, so a RS in the last stored byte ends the packet too.
-                            if (tbuffer[i1] == OMA_CAN)
+                            if (tbuffer[i1] == OMA_RS)
                                 if (i1 + 1 == ipos || tbuffer[i1 + 1] == 'C' || tbuffer[i1 + 1] == OMA_HOST_END || tbuffer[i1 + 1] == 13)
                                     ipos = i1 - 1;
                         }
@@ -72,18 +72,7 @@ namespace galraVel
                                     for (int i1 = 0; i1 < lines.Count; i1++)
                                     {
                                         OMALine ol = (OMALine)lines[i1];
-                                        string test = ol.datastring;
-                                        if (ol.label == "DEV")
-                                            test = ol.datastring;
-                                        else if (ol.label == "VEN")
-                                            test = ol.datastring;
-                                        else if (ol.label == "MODEL")
-                                            test = ol.datastring;
-                                        else if (ol.label == "MNAME")
-                                            test = ol.datastring;
-                                        else if (ol.label == "SN")
-                                            test = ol.datastring;
-                                        else if (ol.label == "IP")
+                                        if (ol.label == "IP")
                                             sip = ol.datastring;
                                         else if (ol.label == "PORT")
                                             sport = ol.datastring;
@@ -362,7 +351,7 @@ namespace galraVel
                                                     {
                                                         WriteLog("Requesting job " + fjobid);
                                                         // Read once, as another thread may remove the last handler.
-                                                        OnHostEventNeedHandler handler = hostEventHandler;
+                                                        OnHostEventNeedHandler handler = needJobHandler;
                                                         if (handler != null)
                                                         {
                                                             Job j = new Job();

@@ -426,9 +426,9 @@ namespace galraVel
 
 				Char SOH=(Char)28;
 				Char GS=(Char)29;
-				Byte ACK=(Byte)6;
-				Byte NAK=(Byte)21;
-				Byte RS=(Byte)30;
+				Byte ACK=6;
+				Byte NAK=21;
+				Byte RS=30;
 
 				string SOH_ = System.Text.Encoding.ASCII.GetString(new Byte[]{((Byte)SOH)}, 0, 1);
 				string GS_ = System.Text.Encoding.ASCII.GetString(new Byte[]{((Byte)GS)}, 0, 1);
@@ -478,7 +478,7 @@ namespace galraVel
 			}
 
 			private ArrayList OMAGetLines(Byte[] b, int len) {
-				Byte ESC=(Byte)28;
+				Byte SOH=28;
 
 				//Got some data, find the lines
 				ArrayList ret=new ArrayList();
@@ -511,7 +511,7 @@ namespace galraVel
 						labelset=false;
 					} else if (labelset==false && b[i]==61) {
 						//It's an equals, so save its label
-						label=System.Text.Encoding.ASCII.GetString(linedata,0,ldLen).Replace(" ","").Trim(new Char[]{(char)ESC});
+						label=System.Text.Encoding.ASCII.GetString(linedata,0,ldLen).Replace(" ","").Trim(new Char[]{(char)SOH});
 						labelset=true;
 						ldLen=0;
 					} else {

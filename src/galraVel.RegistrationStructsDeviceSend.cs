@@ -683,9 +683,9 @@ public partial class galraVel
             catch (Exception ex)
             {
                 j.JobSuccess = false;
-                j.JobResponse = ex.Message.ToString();
+                j.JobResponse = ex.Message;
                 if (ex.StackTrace != null)
-                    j.JobResponse += "\r\n" + ex.StackTrace.ToString();
+                    j.JobResponse += "\r\n" + ex.StackTrace;
             }
             return j;
         }

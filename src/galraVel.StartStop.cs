@@ -307,14 +307,14 @@ namespace galraVel
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                hostEventHandler = (OnHostEventNeedHandler)
-                  System.Delegate.Combine(hostEventHandler, value);
+                needJobHandler = (OnHostEventNeedHandler)
+                  System.Delegate.Combine(needJobHandler, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                hostEventHandler = (OnHostEventNeedHandler)
-                  System.Delegate.Remove(hostEventHandler, value);
+                needJobHandler = (OnHostEventNeedHandler)
+                  System.Delegate.Remove(needJobHandler, value);
             }
         }
 

@@ -100,9 +100,9 @@ namespace galraVel
 
             // These three control bytes are dropped from the input, so they never become part of a
             // job number.
-            byte terminate = 0x15;
+            byte nak = 0x15;
             byte ack = 0x06;
-            byte etx = 0x04;
+            byte eot = 0x04;
 
             for (int i = 0; i < b.Length; i++)
             {
@@ -127,15 +127,13 @@ namespace galraVel
                             // until the next BL1 or BL2. Each mode change is acknowledged with a
                             // single 0x06.
                             case "BL1":
-                                byte[] ack1 = { 0x06 };
-                                serialPort.Write(ack1, 0, 1);
+                                serialPort.Write(new byte[] { ack }, 0, 1);
                                 bIsStepTwo = false;
                                 WriteLog("Set to Step One Mode");
                                 break;
 
                             case "BL2":
-                                byte[] ack2 = { 0x06 };
-                                serialPort.Write(ack2, 0, 1);
+                                serialPort.Write(new byte[] { ack }, 0, 1);
                                 bIsStepTwo = true;
                                 WriteLog("Set to Step Two Mode");
                                 break;
@@ -144,7 +142,7 @@ namespace galraVel
 
                                 // With no handler attached, the request gets no reply at all.
                                 // It is read once, as another thread may remove the last one.
-                                OnHostEventNeedHandler handler = hostEventHandler;
+                                OnHostEventNeedHandler handler = needJobHandler;
                                 if (handler != null)
                                 {
                                     // FixJobNum keeps only the digits and drops leading zeros, so
@@ -285,15 +283,13 @@ namespace galraVel
 
 
                                         //Send EOM
-                                        byte[] eomb = { 0x04 }; //EOT
-                                        serialPort.Write(eomb, 0, 1);
+                                        serialPort.Write(new byte[] { eot }, 0, 1);
 
                                         WriteLog("Send Job");
                                     }
                                     else
                                     {
-                                        byte[] errorb = { 0x15 };
-                                        serialPort.Write(errorb, 0, 1);
+                                        serialPort.Write(new byte[] { nak }, 0, 1);
                                     }
                                 }
                                 break;
@@ -303,7 +299,7 @@ namespace galraVel
                     // The packet position is reset after every line break, whatever the line held.
                     currentsteponepacketpos = 0;
                 }
-                else if (b[i] == terminate || b[i] == etx || b[i] == ack) continue;
+                else if (b[i] == nak || b[i] == eot || b[i] == ack) continue;
                 else
                 {
                     // Bytes beyond the buffer's capacity are dropped, so an over-long request is
@@ -381,8 +377,7 @@ namespace galraVel
                     Job j = new Job();
 
                     //Convert bytes to structure
-                    WECO_Trace trace = new WECO_Trace();
-                    trace = (WECO_Trace)RawDeserialize(currentwecopacket, (new WECO_Trace()).GetType());
+                    WECO_Trace trace = (WECO_Trace)RawDeserialize(currentwecopacket, typeof(WECO_Trace));
 
                     //Send ack
                     WECO_Response resp = new WECO_Response();
@@ -428,7 +423,7 @@ namespace galraVel
                     // masked.
                     if (currentwecopacketpos < currentwecopacket.Length)
                     {
-                        currentwecopacket[currentwecopacketpos++] = (byte)(b[i] & (int)0x7F);
+                        currentwecopacket[currentwecopacketpos++] = (byte)(b[i] & 0x7F);
                     }
                     wecoescapetrig = false;
                 }

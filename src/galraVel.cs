@@ -577,15 +577,14 @@ namespace galraVel {
 			double[] res = new double[len];
 
 			int i;
-			int quart = len / 2;
+			int half = len / 2;
 
 			for (i = 0; i < len; i++) {
-				quart = len / 2;
-				if (i <= quart) {
-					res[i] = pt[quart - i];
+				if (i <= half) {
+					res[i] = pt[half - i];
 				}
 				else {
-					res[i] = pt[len - (i - quart)];
+					res[i] = pt[len - (i - half)];
 				}
 			}
 
@@ -632,22 +631,22 @@ namespace galraVel {
 			if (Shape == null)
 				return new double[0];
 
-			int nullshapecount = 0;
+			int nonblankcount = 0;
 			string[] curshapeelems = Shape.Replace("\r\n", "\n").Split('\n');
 			int x;
 			for (x = 0; x < curshapeelems.Length; x++) {
 				if (curshapeelems[x].Trim().Length > 0) {
-					nullshapecount++;
+					nonblankcount++;
 				}
 			}
 
-			if (nullshapecount != curshapeelems.Length) {
-				string[] newshapeelems = new string[nullshapecount];
-				nullshapecount = 0;
+			if (nonblankcount != curshapeelems.Length) {
+				string[] newshapeelems = new string[nonblankcount];
+				nonblankcount = 0;
 				for (x = 0; x < curshapeelems.Length; x++) {
 					if (curshapeelems[x].Trim().Length > 0) {
-						newshapeelems[nullshapecount] = curshapeelems[x];
-						nullshapecount++;
+						newshapeelems[nonblankcount] = curshapeelems[x];
+						nonblankcount++;
 					}
 				}
 
@@ -676,17 +675,17 @@ namespace galraVel {
 		/// array gives "".
 		/// </summary>
 		static public string ShapeFromDouble(double[] pt) {
-			string beammeup = "";
+			string shape = "";
 			if (pt != null) {
 				for (int i = 0; i < pt.Length; i++) {
-					if (beammeup.Length > 0) {
-						beammeup += "\r\n";
+					if (shape.Length > 0) {
+						shape += "\r\n";
 					}
-					beammeup += pt[i].ToString("F2");
+					shape += pt[i].ToString("F2");
 				}
 			}
 
-			return beammeup;
+			return shape;
 		}
 
 		/// <summary>
@@ -730,9 +729,7 @@ namespace galraVel {
 		/// </summary>
 		static public string ShapeFlipSideLeft(string Shape) {
 			Shape = CleanShapeString(Shape);
-			double[] tt;
-			tt = ShapeFlipSideLeft(ShapeToDouble(Shape));
-			return ShapeFromDouble(tt);
+			return ShapeFromDouble(ShapeFlipSideLeft(ShapeToDouble(Shape)));
 		}
 
 		static public double[] ShapeFlipSideLeft(double[] pt) {
@@ -981,15 +978,15 @@ namespace galraVel {
 		private string GetStepOneData(string data, string fieldname, string defaultvalue) {
 			// A field must start a line after a \n, so a field on the first line of data is never
 			// found. A field on the last line without a trailing \n returns the default.
-			int fieenamepos = data.IndexOf("\n" + fieldname + " ");
-			if (fieenamepos == -1)
+			int fieldnamepos = data.IndexOf("\n" + fieldname + " ");
+			if (fieldnamepos == -1)
 				return defaultvalue;
 
-			int endfieenamepos = data.IndexOf('\n', fieenamepos + 1);
-			if (endfieenamepos == -1)
+			int endfieldnamepos = data.IndexOf('\n', fieldnamepos + 1);
+			if (endfieldnamepos == -1)
 				return defaultvalue;
 
-			string strout = data.Substring(fieenamepos, endfieenamepos - fieenamepos).Replace("\n", "").Trim();
+			string strout = data.Substring(fieldnamepos, endfieldnamepos - fieldnamepos).Replace("\n", "").Trim();
 			// Collapsing the spaces makes the split below insensitive to column alignment.
 			while (strout.IndexOf("  ") != -1)
 				strout = strout.Replace("  ", " ");
@@ -1003,15 +1000,15 @@ namespace galraVel {
 		}
 
 		private string GetStepOneData_Right(string data, string fieldname, string defaultvalue) {
-			int fieenamepos = data.IndexOf("\n" + fieldname + " ");
-			if (fieenamepos == -1)
+			int fieldnamepos = data.IndexOf("\n" + fieldname + " ");
+			if (fieldnamepos == -1)
 				return defaultvalue;
 
-			int endfieenamepos = data.IndexOf('\n', fieenamepos + 1);
-			if (endfieenamepos == -1)
+			int endfieldnamepos = data.IndexOf('\n', fieldnamepos + 1);
+			if (endfieldnamepos == -1)
 				return defaultvalue;
 
-			string strout = data.Substring(fieenamepos, endfieenamepos - fieenamepos).Replace("\n", "").Trim();
+			string strout = data.Substring(fieldnamepos, endfieldnamepos - fieldnamepos).Replace("\n", "").Trim();
 			while (strout.IndexOf("  ") != -1)
 				strout = strout.Replace("  ", " ");
 
@@ -1019,25 +1016,25 @@ namespace galraVel {
 			if (newstartpos == -1)
 				return defaultvalue;
 
-			endfieenamepos = strout.IndexOf(" ", newstartpos + 1);
-			if (endfieenamepos == -1)
+			endfieldnamepos = strout.IndexOf(" ", newstartpos + 1);
+			if (endfieldnamepos == -1)
 				return defaultvalue;
 
 			// Returns the first value after the name. For "\nLNS 12 34\n" that is "12". A field
 			// with only one value returns the default.
-			return strout.Substring(newstartpos + 1, endfieenamepos - newstartpos).Trim();
+			return strout.Substring(newstartpos + 1, endfieldnamepos - newstartpos).Trim();
 		}
 
 		private string GetStepOneData_Left(string data, string fieldname, string defaultvalue) {
-			int fieenamepos = data.IndexOf("\n" + fieldname + " ");
-			if (fieenamepos == -1)
+			int fieldnamepos = data.IndexOf("\n" + fieldname + " ");
+			if (fieldnamepos == -1)
 				return defaultvalue;
 
-			int endfieenamepos = data.IndexOf('\n', fieenamepos + 1);
-			if (endfieenamepos == -1)
+			int endfieldnamepos = data.IndexOf('\n', fieldnamepos + 1);
+			if (endfieldnamepos == -1)
 				return defaultvalue;
 
-			string strout = data.Substring(fieenamepos, endfieenamepos - fieenamepos).Replace("\n", "").Trim();
+			string strout = data.Substring(fieldnamepos, endfieldnamepos - fieldnamepos).Replace("\n", "").Trim();
 			while (strout.IndexOf("  ") != -1)
 				strout = strout.Replace("  ", " ");
 
@@ -1045,12 +1042,12 @@ namespace galraVel {
 			if (newstartpos == -1)
 				return defaultvalue;
 
-			endfieenamepos = strout.IndexOf(" ", newstartpos + 1);
-			if (endfieenamepos == -1)
+			endfieldnamepos = strout.IndexOf(" ", newstartpos + 1);
+			if (endfieldnamepos == -1)
 				return defaultvalue;
 
 			// Returns what follows the first value. For "\nLNS 12 34\n" that is "34".
-			return strout.Substring(endfieenamepos).Trim();
+			return strout.Substring(endfieldnamepos).Trim();
 		}
 
 		private string GetStepOneData_Shape(string data) {
@@ -1098,15 +1095,13 @@ namespace galraVel {
 		private bool bBusyWithReceive;
 
 		private OnHostEventGotHandler gotJobHandler;
-		private OnHostEventNeedHandler hostEventHandler;
+		private OnHostEventNeedHandler needJobHandler;
 
 		ArrayList HostGotResponse = new ArrayList();
 		ArrayList HostPacketPos = new ArrayList();
 		ArrayList HostPacket = new ArrayList();
 
-		private
-
-		Socket HostNetworkListener = null;
+		private Socket HostNetworkListener = null;
 
 		int currentid = 1;
 		#endregion
