@@ -2508,8 +2508,7 @@ namespace galraVel
                     j.OMA.OMASupportSurfaceThickFormats = j.OMA.OMASupportSurfaceThickFormats.Remove(j.OMA.OMASupportSurfaceThickFormats.LastIndexOf(';'));
                     thicknessFormat = j.OMA.OMASupportSurfaceThickFormats.Split(';');
                 }
-                int pointCount = 0;
-                pointCount = int.Parse(thicknessFormat[1]);
+                int pointCount = int.Parse(thicknessFormat[1]);
                 // Thickness data ignores the B, R and L mode. Each side is sent when the job side
                 // allows it and its SurfaceThick list is non-empty, right first, and neither side
                 // is flipped.
@@ -2533,7 +2532,7 @@ namespace galraVel
                     SB.Append(CRLF);
                     if (j.Right.Tracer.SurfaceThickAngles.Length > 0)
                     {
-                        // Angles are scaled through ShapeConvert with the same pointCount as the
+                        // Angles are resampled through ShapeConvert to the same pointCount as the
                         // radii, then multiplied by 100.
                         InDoubles = ShapeToDouble(j.Right.Tracer.SurfaceThickAngles);
                         InDoubles = ShapeConvert(InDoubles, pointCount);

@@ -18,7 +18,7 @@ namespace galraVel
             ArrayList zdata, zdataa;
             ArrayList cdata;
             ArrayList strd, stra, strt;
-            ArrayList surz, surd, surdx, surdxy;
+            ArrayList surz, surdx, surdy, surdxy;
 
             // i only advances inside the branches. A header branch steps past the header and its
             // data lines, and the else branch steps past one line.
@@ -29,11 +29,10 @@ namespace galraVel
                 {
                     if (omal.datastring.Length > 0)
                     {
-                        string TRCF = omal.datastring;
                         j.OMA.OMATracerFormat = omal.datastring;
                         // The format string is stored before the fields are checked, so it is kept
                         // even when the block is then discarded.
-                        ss = TRCF.Split(';');
+                        ss = omal.datastring.Split(';');
                         shaper = new ArrayList();
                         shapea = new ArrayList();
                         i++;
@@ -116,9 +115,8 @@ namespace galraVel
                 {
                     if (omal.datastring.Length > 0)
                     {
-                        string ZFMTD = omal.datastring;
                         j.OMA.OMAZDataFormat = omal.datastring;
-                        ss = ZFMTD.Split(';');
+                        ss = omal.datastring.Split(';');
                         zdata = new ArrayList();
                         zdataa = new ArrayList();
                         i++;
@@ -165,9 +163,8 @@ namespace galraVel
                 {
                     if (omal.datastring.Length > 0)
                     {
-                        string CRIBFMT = omal.datastring;
                         j.OMA.OMACribFormat = omal.datastring;
-                        ss = CRIBFMT.Split(';');
+                        ss = omal.datastring.Split(';');
                         cdata = new ArrayList();
                         i++;
                         // Only R lines belong to a crib block, so an A line ends it.
@@ -199,9 +196,8 @@ namespace galraVel
                 {
                     if (omal.datastring.Length > 0)
                     {
-                        string STHK = omal.datastring;
                         j.OMA.OMASupportSurfaceThickFormats = omal.datastring;
-                        ss = STHK.Split(';');
+                        ss = omal.datastring.Split(';');
                         strd = new ArrayList();
                         stra = new ArrayList();
                         strt = new ArrayList();
@@ -256,13 +252,11 @@ namespace galraVel
                 {
                     if (omal.datastring.Length > 0)
                     {
-                        string SURF = omal.datastring;
-
                         // Unlike the other headers, this format string is not stored in j.OMA.
-                        ss = SURF.Split(';');
+                        ss = omal.datastring.Split(';');
                         surz = new ArrayList();  //height matrix
                         surdx = new ArrayList();  //dz/dx derivatives
-                        surd = new ArrayList();  //dz/dy derivatives
+                        surdy = new ArrayList();  //dz/dy derivatives
                         surdxy = new ArrayList();  //dz/dxy derivatives
 
                         i++;
@@ -279,7 +273,7 @@ namespace galraVel
                             }
                             if (omal.label == "DZY")
                             {
-                                surd.Add(omal);
+                                surdy.Add(omal);
                                 i++;
 
                             }
@@ -340,7 +334,7 @@ namespace galraVel
 
                                 // The derivative lists are passed as collected, even when empty.
                                 j.Right.Surface.DZX = GetSurfaceData(surdx);
-                                j.Right.Surface.DZY = GetSurfaceData(surd);
+                                j.Right.Surface.DZY = GetSurfaceData(surdy);
                                 j.Right.Surface.DZXY = GetSurfaceData(surdxy);
                             }
                             else if (ss[1] == "L")
@@ -369,7 +363,7 @@ namespace galraVel
                                 }
 
                                 j.Left.Surface.DZX = GetSurfaceData(surdx);
-                                j.Left.Surface.DZY = GetSurfaceData(surd);
+                                j.Left.Surface.DZY = GetSurfaceData(surdy);
                                 j.Left.Surface.DZXY = GetSurfaceData(surdxy);
                             }
                         }
