@@ -91,7 +91,7 @@ namespace galraVel
 
 			private string OMASideString(Job.JobSides side, object rightval, object leftval) {
 				//Handle non-strings with no embedded quotes "
-				return OMASideString(side,(object)rightval,(object)leftval,false);
+				return OMASideString(side,rightval,leftval,false);
 			}
 
 			/// <summary>

@@ -367,11 +367,11 @@ namespace galraVel {
 		/// edge and serves as the seed radius.
 		/// </summary>
 		static public double[] GetSquare(int dstpoints, float side) {
-			double[] retShape = new double[dstpoints];
+			double[] retShape;
 
 			//top left clockwise
 			GraphicsPath pp = new GraphicsPath();
-			side = (float)((double)side * sizeconversion);
+			side = (float)(side * sizeconversion);
 
 			PointF[] p = new PointF[4];
 			p[0] = new PointF(side, side);
@@ -396,7 +396,7 @@ namespace galraVel {
 		/// </summary>
 		static public double[] GetHex(int dstpoints, float side, bool pointytop) {
 			GraphicsPath pp = new GraphicsPath();
-			side = (float)((double)side * sizeconversion);
+			side = (float)(side * sizeconversion);
 
 			float minvalx = 0;
 			float minvaly = 0;
@@ -441,14 +441,14 @@ namespace galraVel {
 		static public double[] GetJewel(int dstpoints, float side, int sides, bool pointytop) {
 			GraphicsPath pp = new GraphicsPath();
 
-			side = (float)((double)side * sizeconversion);
+			side = (float)(side * sizeconversion);
 
 			PointF[] p = new PointF[sides];
 
-			float deg = (float)(360.0 / (float)sides);
-			float offdeg = (float)((float)deg / 2.0);
+			float deg = (float)(360.0 / sides);
+			float offdeg = (float)(deg / 2.0);
 			if (pointytop == true)
-				offdeg = (float)0.0;
+				offdeg = 0;
 			//auto size
 			if (pointytop == false) {
 				// Turns side from the edge distance into the vertex radius. For 6 sides, the half
